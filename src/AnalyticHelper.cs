@@ -7,7 +7,7 @@ using System;
 
 
 public enum LOCATION_NAME{
-	POPUP_CLOSE, MAIN_MENU,GACHA_POPUP, RANK_POPUP, SHOP_POPUP, MISSION_POPUP, CHALENGE_POPUP
+	POPUP_CLOSE, MAIN_MENU,GACHA_POPUP, RANK_POPUP, SHOP_POPUP, MISSION_POPUP, CHALENGE_POPUP, CONTINUE_GAME, DAILY_GIFT, EXIT_POPUP, SELECT_LOCALSONG, RESULT_GAME, PREPARE_GAME, PLAY_GAME
 
 }
 
@@ -26,6 +26,7 @@ public enum FIRE_EVENT{
     Rank_View,
     Notifications_Click,
     LocalSong_Add,
+    EVENT_SONG_CONTINUE, Button_Replay, Button_Menu, Button_Share,
 }
 
 public class AnalyticHelper : MonoBehaviour
@@ -297,8 +298,8 @@ public class AnalyticHelper : MonoBehaviour
     public static void Fad(Click_Impression ci)
     {
         Dictionary<string, object> param = GetDefaultParam(true);
-        LogEvent("fad_" + ci.ToString(), param);
         param.Add("item_name", CoreData.instance.GetCurrentSong().name);
+        LogEvent("fad_" + ci.ToString(), param);
         if (ci == Click_Impression.impression)
         {
             AppsFlyerInit.TrackAd(AppsFlyerInit.KEY.interstitial_ads);

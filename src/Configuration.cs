@@ -124,7 +124,7 @@ public class Configuration : MonoBehaviour {
             SetIntroOff();
             ScheduleNotification();
             CoreData.instance.SetDiamonds(RemoteCfg.GetInt(RemoteCfg.Key.Diamond_Init));
-            CoreData.SetOpenBall(RemoteCfg.GetInt(RemoteCfg.Key.Default_BallID));
+            CoreData.SetOpenBall(RemoteCfg.GetInt(RemoteCfg.Key.Default_BallID), -1, false);
         }
 
         AnalyticHelper.instance.GameLoaded(isFirstGame);
@@ -302,7 +302,7 @@ public class Configuration : MonoBehaviour {
             }
             else if (GameController.controller != null)
             {
-                if (GameController.controller.game != GameController.Game.STOP ||
+                if (GameController.controller.game != GameStatus.DIE ||
                     UIController.ui.gameui.activeSelf || UIController.ui.gameover.activeSelf)
                 {
                     Util.GoToHome();

@@ -113,7 +113,7 @@ public class CoreData : MonoBehaviour
 
         if (!RemoteFilesData.instance.IsLocalSong(songid))
         {
-            int best = GetBestScore("bestscoreTotal");
+            int best = GetBestScore("Total");
 
             if(best == 0)
             {
@@ -181,7 +181,7 @@ public class CoreData : MonoBehaviour
     {
         if (GetSelectedBall() != id)
         {
-            AnalyticHelper.Item_Usage(Buy_Type.SONG, id.ToString());
+            AnalyticHelper.Item_Usage(Buy_Type.BALL, id.ToString());
             PlayerPrefs.SetInt("selected_ball", id);
         }
     }

@@ -146,7 +146,7 @@ public class GameController : MonoBehaviour
         AnalyticHelper.Song(SONG_STATUS.song_revival, Spawner.s.song, Spawner.s.savedMusicTime, replayCount, cost);
 
         UIController.ui.gameui.SetActive(true);
-        if (game == GameStatus.LIVE)
+        if (game == GameStatus.DIE)
         {
             callEvent(delegate (GameSubscriber s) {
                 s.gameContinue();
@@ -226,7 +226,7 @@ public class GameController : MonoBehaviour
             float delta = Ball.b.timeScale * (destination - Ball.b.transCache.position.x) / RemoteCfg.GetFloat(RemoteCfg.Key.FingerSensitivity);
             delta *= Spawner.s.bmp / 100;
             Ball.b.transCache.position += Vector3.right * delta;
-            Ball.b.transCache.Rotate(Vector3.right * Ball.b.forwardSpeed * (Spawner.s.GetCurrentJumpTime() / Spawner.s.jumpTime) + Vector3.up * delta * 2);
+            Ball.b.transCache.Rotate(Vector3.right * Ball.b.forwardSpeed * (Spawner.s.GetCurrentJumpTime(false) / Spawner.s.jumpTime) + Vector3.up * delta * 2);
         }
     }
     public void Resume()

@@ -468,7 +468,7 @@ public class Platform : MonoBehaviour
 
     public void FlyEffect()
     {
-        if (GameController.controller.game != GAME_TYPE.PLAY)
+        if (GameController.controller.game != GameStatus.LIVE)
         {
             flyTime = 1;
             flyEndPosition = transform.position;

@@ -305,7 +305,7 @@ public class SuperpoweredSDK : MonoBehaviour {
 		coroutine = StartCoroutine(_SmoothPause(sec, resetPosition));
 	}
 
-	public void SmoothPlay(float sec)
+	public void SmoothPlay(float sec = 0)
 	{
 		if (coroutine != null)
 		{

@@ -1,0 +1,248 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+// Does what the Unity player does for the game: builds the scenes, runs the frames, delivers touches, keys and
+// button clicks, and shows the screen as text.
+public static class Host
+{
+    static Dictionary<FieldInfo, object> statics;
+
+    // A launch of the app: a new process (the game's statics as they start), the engine emptied, the Init scene.
+    public static void Start(string dataDir, int seed = 0)
+    {
+        RestoreStatics();
+        Engine.Reset();
+        Directory.CreateDirectory(dataDir);
+        Application.persistentDataPath = dataDir;
+        Application.dataPath = SrcFolder();
+        Application.temporaryCachePath = Path.Combine(dataDir, "cache");
+        Directory.CreateDirectory(Application.temporaryCachePath);
+        UnityEngine.Random.InitState(seed);
+        Build();
+        Engine.LoadScene("Init");
+    }
+
+    public static void Build()
+    {
+        Engine.RegisterScene("Init", InitScene.Build);
+        Engine.RegisterScene("Home", HomeScene.Build);
+        Engine.RegisterScene("GamePlay", GamePlayScene.Build);
+        InitScene.RegisterPrefabs();
+        HomeScene.RegisterPrefabs();
+        Popups.Register();
+        GamePlayScene.RegisterPrefabs();
+        AfterFall.RegisterPrefabs();
+    }
+
+    static string SrcFolder([CallerFilePath] string here = "")
+    {
+        return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "src"));
+    }
+
+    // Static fields of the game and the SDK stand-ins keep their first values from one launch to the next.
+    static void RestoreStatics()
+    {
+        Assembly[] assemblies = { typeof(Configuration).Assembly, typeof(UTNotifications.Manager).Assembly };
+        if (statics == null)
+        {
+            statics = new Dictionary<FieldInfo, object>();
+            foreach (Assembly assembly in assemblies)
+                foreach (Type type in assembly.GetTypes())
+                    if (!type.ContainsGenericParameters)
+                        foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                            if (!f.IsLiteral && !f.IsInitOnly)
+                                statics[f] = f.GetValue(null);
+            return;
+        }
+        foreach (var s in statics)
+            s.Key.SetValue(null, s.Value);
+    }
+
+    public static string Command(string line)
+    {
+        string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        if (w.Length == 0)
+            return "";
+        switch (w[0])
+        {
+            case "frames":
+                Frames(int.Parse(w[1]));
+                return "";
+            case "seconds":
+                Frames((int)Math.Round(float.Parse(w[1], CultureInfo.InvariantCulture) * 60));
+                return "";
+            case "tap":
+                Engine.Press(Num(w[1]), Num(w[2]));
+                Engine.Frame();
+                Engine.Release();
+                Engine.Frame();
+                return "";
+            case "press":
+                Engine.Press(Num(w[1]), Num(w[2]));
+                Engine.Frame();
+                return "";
+            case "move":
+                Engine.Move(Num(w[1]), Num(w[2]));
+                Engine.Frame();
+                return "";
+            case "release":
+                Engine.Release();
+                Engine.Frame();
+                return "";
+            case "key":
+                Engine.Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1]));
+                Engine.Frame();
+                return "";
+            case "click":
+                return Click(w[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : null);
+            case "pause":
+                Engine.Pause(true);
+                return "";
+            case "resume":
+                Engine.Pause(false);
+                return "";
+            case "quit":
+                Engine.Quit();
+                return "";
+            case "show":
+                return Show();
+        }
+        return "unknown command: " + line + "\n";
+    }
+
+    static float Num(string s)
+    {
+        return float.Parse(s, CultureInfo.InvariantCulture);
+    }
+
+    static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++)
+            Engine.Frame();
+    }
+
+    // What a scene button wired to Type.Method does: the method on the live component of that type
+    // (inactive ones too), or the static method, with an int, bool or string argument.
+    static string Click(string target, string arg)
+    {
+        int dot = target.LastIndexOf('.');
+        string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
+        Type type = typeof(Configuration).Assembly.GetType(typeName);
+        if (type == null)
+            return "no type " + typeName + "\n";
+        int argc = arg == null ? 0 : 1;
+        MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+            .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length >= argc
+                && m.GetParameters().Skip(argc).All(p => p.IsOptional));
+        if (method == null)
+            return "no method " + target + "\n";
+        object obj = null;
+        if (!method.IsStatic)
+        {
+            obj = Find(type);
+            if (obj == null)
+                return "no live " + typeName + "\n";
+        }
+        ParameterInfo[] ps = method.GetParameters();
+        object[] args = new object[ps.Length];
+        for (int i = 0; i < ps.Length; i++)
+            args[i] = i < argc ? Arg(ps[i].ParameterType, arg) : ps[i].DefaultValue;
+        try
+        {
+            object result = method.Invoke(obj, args);
+            return method.ReturnType == typeof(void) ? "" : result + "\n";
+        }
+        catch (TargetInvocationException e)
+        {
+            Debug.LogException(e.InnerException);
+            return e.InnerException.GetType().Name + ": " + e.InnerException.Message + "\n";
+        }
+    }
+
+    static object Arg(Type type, string arg)
+    {
+        if (type == typeof(int))
+            return int.Parse(arg);
+        if (type == typeof(bool))
+            return bool.Parse(arg);
+        if (type == typeof(float))
+            return Num(arg);
+        return arg;
+    }
+
+    // Every scene object, inactive ones included, under the roots of the active ones.
+    static List<GameObject> All()
+    {
+        List<GameObject> all = new List<GameObject>();
+        HashSet<Transform> roots = new HashSet<Transform>();
+        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+            if (roots.Add(t.root))
+                Walk(t.root, all);
+        return all;
+    }
+
+    static void Walk(Transform t, List<GameObject> all)
+    {
+        all.Add(t.gameObject);
+        for (int i = 0; i < t.childCount; i++)
+            Walk(t.GetChild(i), all);
+    }
+
+    static Component Find(Type type)
+    {
+        List<GameObject> all = All();
+        Component c = all.Where(go => go.activeInHierarchy).Select(go => go.GetComponent(type)).FirstOrDefault(x => x != null);
+        return c != null ? c : all.Select(go => go.GetComponent(type)).FirstOrDefault(x => x != null);
+    }
+
+    static string PathOf(Transform t)
+    {
+        return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+    }
+
+    public static string Show()
+    {
+        StringBuilder sb = new StringBuilder();
+        sb.AppendLine("scene: " + Engine.sceneName);
+        List<GameObject> all = All();
+        List<string> panels = new List<string>();
+        foreach (GameObject go in all)
+            if (go.activeInHierarchy && go.transform.parent != null && go.transform.parent.parent == null
+                && (go.transform.parent.name == "Canvas" || go.transform.parent.GetComponent<SceneFader>() != null))
+                panels.Add(go.name);
+        sb.AppendLine("panels: " + string.Join(", ", panels));
+        sb.AppendLine("popups: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<PopupUI>().Select(p => p.GetType().Name)));
+        sb.AppendLine("texts:");
+        foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
+            if (text.enabled)
+                sb.AppendLine("  " + PathOf(text.transform) + ": " + text.text.Replace("\n", " | "));
+
+        if (GameController.controller != null)
+            sb.AppendLine("game: " + GameController.controller.game + ", score " + GameController.controller.score
+                + ", stars " + GameController.controller.stars + (Configuration.instance.isTutorial ? ", tutorial" : ""));
+        if (CoreData.instance != null && RemoteFilesData.instance.songList.Count > 0)
+        {
+            Item song = CoreData.instance.GetCurrentSong();
+            sb.AppendLine("diamonds: " + CoreData.instance.GetDiamonds() + ", balls open: 0" + PlayerPrefs.GetString("balls").Replace(",,", ",").TrimEnd(',')
+                + ", ball " + CoreData.GetSelectedBall());
+            sb.AppendLine("song: " + song.name + " (" + song.path + ", " + CoreData.GetSongType(song.path, song.type) + "), music "
+                + SuperpoweredSDK.instance.musicLength.ToString("0.0", CultureInfo.InvariantCulture) + " s, notes " + RemoteFilesData.instance.noteDatas.Count);
+        }
+        if (SceneFader.instance != null)
+            sb.AppendLine("loading: " + (SceneFader.instance.isAnimated ? "busy" : "idle")
+                + (SceneFader.instance.loadingBar.activeSelf ? ", downloading " + SceneFader.instance.loadingText.text : "")
+                + ", file " + RemoteFilesData.instance.currentFileStatus + (RemoteFilesData.instance.GetError() != null ? ", error " + RemoteFilesData.instance.GetError() : ""));
+        sb.AppendLine("notifications: " + string.Join("; ", UTNotifications.Manager.Instance.scheduled.Select(n => n.id + " in " + n.triggerInSeconds / 86400 + "d: " + n.text)));
+        if (Engine.sceneName == "GamePlay")
+            GamePlayScene.Show(sb);
+        return sb.ToString();
+    }
+}

@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+// The Init scene: the managers, each on its own object kept across scenes, and the loader's overlay.
+public static class InitScene
+{
+    public const int balls = 21;    // ball ids 0..20
+
+    public static void Build()
+    {
+        List<GameObject> roots = new List<GameObject>();
+
+        GameObject canvas = Root("Canvas", roots);
+
+        Configuration configuration = Root("Configuration", roots).AddComponent<Configuration>();
+        configuration.defaultCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
+
+        Root("RemoteCfg", roots).AddComponent<RemoteCfg>();
+        Root("RemoteFilesData", roots).AddComponent<RemoteFilesData>();
+
+        CoreData coreData = Root("CoreData", roots).AddComponent<CoreData>();
+        coreData.ballGradient = new Gradient[balls];
+        for (int i = 0; i < balls; i++)
+        {
+            // a colour of its own for each ball
+            Color color = new Color((i + 1) * 37 % 100 / 100f, (i + 1) * 59 % 100 / 100f, (i + 1) * 83 % 100 / 100f);
+            coreData.ballGradient[i] = new Gradient();
+            coreData.ballGradient[i].colorKeys = new[] { new GradientColorKey(color, 0), new GradientColorKey(color, 1) };
+        }
+        coreData.achievementList = AfterFall.Achievements();
+
+        Root("SuperpoweredSDK", roots).AddComponent<SuperpoweredSDK>();
+
+        GameObject sound = Root("SoundManager", roots);
+        sound.AddComponent<SoundManager>();
+        sound.AddComponent<AudioPlayer>();
+
+        Root("AnalyticHelper", roots).AddComponent<AnalyticHelper>();
+
+        GameObject ads = Root("AdsManager", roots);
+        ads.AddComponent<AppsFlyerInit>().appsFlyerKey = "APPSFLYER_DEV_KEY";
+        ads.AddComponent<AdsManager>().adn.androidAppKey = "IRONSOURCE_APP_KEY";
+
+        Root("FirebaseSDK", roots).AddComponent<FirebaseSDK>();
+        Root("InAppPurchaser", roots).AddComponent<InAppPurchaser>();
+        Root("LocalizationManager", roots).AddComponent<LocalizationManager>();
+        Root("CoreUser", roots).AddComponent<CoreUser>();
+
+        // the loader's overlay: a fade over the screen and the download bar
+        SceneFader fader = Root("SceneFader", roots).AddComponent<SceneFader>();
+        fader.fade = Make.Image("Fade", fader.transform);
+        fader.fade.color = new Color(0, 0, 0, 0);
+        fader.fade.gameObject.SetActive(false);
+        fader.loadingBar = Make.Obj("LoadingBar", fader.transform);
+        Make.Text("Title", fader.loadingBar.transform, "Downloading");
+        fader.loadingFill = Make.Image("Fill", fader.loadingBar.transform);
+        fader.loadingText = Make.Text("Percent", fader.loadingBar.transform, "0%");
+        fader.loadingBar.SetActive(false);
+
+        foreach (GameObject root in roots)
+            root.SetActive(true);
+    }
+
+    static GameObject Root(string name, List<GameObject> roots)
+    {
+        GameObject go = Make.Obj(name);
+        go.SetActive(false);
+        roots.Add(go);
+        return go;
+    }
+
+    public static void RegisterPrefabs()
+    {
+        GameObject popup = Engine.NewPrefab("Popups/MessagePopup");
+        Make.Image("Background", popup.transform);
+        MessagePopup message = popup.AddComponent<MessagePopup>();
+        message.text = Make.Text("Text", popup.transform);
+        Make.Text("Text", Make.Button("OK", popup.transform).transform, "OK");
+    }
+}

@@ -1,0 +1,6 @@
+public enum AchievementStatus
+{
+    LOCK,
+    UNLOCK,
+    RECEIVED,
+}

@@ -1,0 +1,9 @@
+public class AdsPurchase : PopupUI
+{
+    public static AdsPurchase instance;
+
+    void Awake()
+    {
+        instance = this;
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine.UI;
+
+public class BoardManager : PopupUI
+{
+    public static BoardManager instance;
+    public Text bestScoreText;
+
+    void Awake()
+    {
+        instance = this;
+    }
+
+    public void SetupBoard(string boardId, int bestScore)
+    {
+        bestScoreText.text = bestScore.ToString();
+        AnalyticHelper.Rank_View(FIRE_EVENT.Rank_View, boardId);
+    }
+}

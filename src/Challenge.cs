@@ -1,0 +1,9 @@
+public class Challenge : PopupUI
+{
+    public static Challenge instance;
+
+    void Awake()
+    {
+        instance = this;
+    }
+}

@@ -1,0 +1,9 @@
+public class Credit : PopupUI
+{
+    public static Credit instance;
+
+    void Awake()
+    {
+        instance = this;
+    }
+}

@@ -1,0 +1,9 @@
+public class FreeVideo : PopupUI
+{
+    public static FreeVideo instance;
+
+    void Awake()
+    {
+        instance = this;
+    }
+}

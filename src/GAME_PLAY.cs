@@ -1,0 +1,6 @@
+public enum GAME_PLAY
+{
+    NORMAL,
+    GRID2,
+    GRID3,
+}

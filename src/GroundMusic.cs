@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class GroundMusic : MonoBehaviour
+{
+    public AudioSource source;
+
+    public void StopMusic()
+    {
+        source.Stop();
+    }
+}

@@ -1,0 +1,67 @@
+using UnityEngine;
+
+public class HomeManager : MonoBehaviour
+{
+    public static HomeManager instance;
+
+    public GameObject home;
+    public GameObject noAdsButton;
+    public BallList ballList;
+    public GroundMusic groundMusic;
+    public SettingList settingList;
+    public Achievements achievements;
+
+    void Awake()
+    {
+        instance = this;
+    }
+
+    void Start()
+    {
+        UpdateUINoAds();
+        if (DailyGift.GetActiveDay() >= 0)
+        {
+            Util.ShowPopUp("DailyGift");
+        }
+    }
+
+    public void ShowHome()
+    {
+        home.SetActive(true);
+        AnalyticHelper.instance.SetCurrentLocation(LOCATION_NAME.MAIN_MENU);
+    }
+
+    public void UpdateUINoAds()
+    {
+        noAdsButton.SetActive(!PlayerPrefs.HasKey("noads"));
+    }
+
+    public void ShowBallList()
+    {
+        ShowPanel(ballList.gameObject);
+    }
+
+    public void ShowSettings()
+    {
+        ShowPanel(settingList.gameObject);
+    }
+
+    public void ShowAchievements()
+    {
+        ShowPanel(achievements.gameObject);
+    }
+
+    public void ShowDevInfo()
+    {
+        SoundManager.instance.PlayGameButton();
+        home.SetActive(false);
+        Util.ShowPopUp("DevInfo");
+    }
+
+    void ShowPanel(GameObject panel)
+    {
+        SoundManager.instance.PlayGameButton();
+        home.SetActive(false);
+        panel.SetActive(true);
+    }
+}

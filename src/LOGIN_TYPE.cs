@@ -1,0 +1,4 @@
+public enum LOGIN_TYPE
+{
+    FACEBOOK,
+}

@@ -1,0 +1,9 @@
+public class LanguageSelection : PopupUI
+{
+    public static LanguageSelection instance;
+
+    void Awake()
+    {
+        instance = this;
+    }
+}

@@ -1,0 +1,6 @@
+public enum PLATFORM_TYPE
+{
+    Platform,
+    Platform7,
+    PlatformNew,
+}

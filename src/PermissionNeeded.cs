@@ -1,0 +1,9 @@
+public class PermissionNeeded : PopupUI
+{
+    public static PermissionNeeded instance;
+
+    void Awake()
+    {
+        instance = this;
+    }
+}

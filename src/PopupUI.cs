@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PopupUI : MonoBehaviour
+{
+    public virtual void Close()
+    {
+        Destroy(gameObject);
+    }
+}

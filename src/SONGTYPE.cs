@@ -1,0 +1,9 @@
+public enum SONGTYPE
+{
+    OPEN,
+    LOCK,
+    VIDEO,
+    PAY,
+    PUSH,
+    HIDE,
+}

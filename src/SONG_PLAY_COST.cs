@@ -1,0 +1,6 @@
+public enum SONG_PLAY_COST
+{
+    None,
+    Free,
+    Diamonds,
+}

@@ -1,0 +1,9 @@
+public class SongDetails : PopupUI
+{
+    public static SongDetails instance;
+
+    void Awake()
+    {
+        instance = this;
+    }
+}

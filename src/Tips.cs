@@ -1,0 +1,9 @@
+public class Tips : PopupUI
+{
+    public static Tips instance;
+
+    void Awake()
+    {
+        instance = this;
+    }
+}

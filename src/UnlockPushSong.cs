@@ -1,0 +1,9 @@
+public class UnlockPushSong : PopupUI
+{
+    public static UnlockPushSong instance;
+
+    void Awake()
+    {
+        instance = this;
+    }
+}

@@ -1,0 +1,227 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The home screen: daily gift, ball shop, local songs, developer panel, back key.
+public class HomeTests
+{
+    static string NewDir()
+    {
+        return Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
+    }
+
+    // A later launch (the intro done) on the home screen, with the prefs the test sets first.
+    static string Home(Action prefs = null)
+    {
+        string dir = NewDir();
+        Host.Start(dir);
+        PlayerPrefs.SetInt("intro", 0);
+        prefs?.Invoke();
+        Host.Command("quit");
+        Host.Start(dir);
+        Host.Command("seconds 2");
+        Assert.Equal("Home", Engine.sceneName);
+        return dir;
+    }
+
+    // A device storage root holding the given mp3 files (paths relative to it).
+    static string Storage(params string[] files)
+    {
+        string root = NewDir();
+        foreach (string file in files)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, file)));
+            File.Copy(Path.Combine(Application.dataPath, "StreamingAssets", "TrapHipHop.mp3"), Path.Combine(root, file));
+        }
+        Engine.storageRoots = root;
+        return root;
+    }
+
+    static FileSelectorItem Row(string title)
+    {
+        return UnityEngine.Object.FindObjectsOfType<FileSelectorItem>().FirstOrDefault(r => r.title.text == title);
+    }
+
+    static void Import(string folder, string title)
+    {
+        Host.Command("click SongList.AddSong_Click");
+        Host.Command("frames 1");
+        Row(folder).Item_Click();
+        Row(title).Item_Click();
+        Host.Command("click FileSelector.Confirm_Yes");
+    }
+
+    [Fact]
+    public void DailyGiftGivesDayOneOnceADay()
+    {
+        Home(() => PlayerPrefs.SetInt("diamonds", 5));
+        Assert.Contains("popups: DailyGift", Host.Command("show"));
+        Assert.True(DailyGift.instance.claimBtn.activeSelf);
+        Host.Command("click DailyGift.Claim");
+        Host.Command("click DailyGift.Claim");
+        Assert.Equal(25, CoreData.instance.GetDiamonds());
+        Assert.False(DailyGift.instance.claimBtn.activeSelf);
+        Assert.Equal(-1, DailyGift.GetActiveDay());
+        PlayerPrefs.SetString("dailygift_date", DateTime.Now.AddDays(-1).ToString());
+        Assert.Equal(1, DailyGift.GetActiveDay());
+    }
+
+    [Theory]
+    [InlineData(1, -1, 2)]  // the next day: the next gift
+    [InlineData(1, 0, -1)]  // the same day: nothing
+    [InlineData(1, 1, -1)]  // a clock set back: nothing
+    [InlineData(1, -3, 0)]  // a missed day: day 1 again
+    [InlineData(4, -1, 0)]  // after day five: day 1 again
+    public void DailyGiftActiveDay(int lastDay, int daysAgo, int day)
+    {
+        Host.Start(NewDir());
+        Configuration.SetDailyGift(lastDay, DateTime.Now.AddDays(daysAgo).ToString());
+        Assert.Equal(day, DailyGift.GetActiveDay());
+    }
+
+    [Fact]
+    public void DayFiveWinsASongToPlay()
+    {
+        Home(() =>
+        {
+            Configuration.SetDailyGift(3, DateTime.Now.AddDays(-1).ToString());
+            string song = "{\"type\":\"LOCK\",\"fullPath\":\"file://" + Application.dataPath + "/StreamingAssets/TrapHipHop.mp3\"}";
+            PlayerPrefs.SetString("rc_Songs_MIDI", "{\"TrapHipHop.mp3\":{}," + string.Join(",", Enumerable.Range(1, 5).Select(i => "\"S" + i + ".mp3\":" + song)) + "}");
+        });
+        Host.Command("click DailyGift.Claim");
+        string won = RemoteFilesData.instance.songList.Keys.Single(s => s != "TrapHipHop.mp3" && PlayerPrefs.GetString(s) == "OPEN");
+        Host.Command("click DailyGift.Claim");
+        Host.Command("seconds 3");
+        Assert.Equal("GamePlay", Engine.sceneName);
+        Assert.Equal(won, CoreData.instance.GetCurrentSong().path);
+    }
+
+    [Fact]
+    public void BallShopBuysWithDiamondsOrVideo()
+    {
+        Home(() => PlayerPrefs.SetInt("diamonds", 30));
+        Host.Command("click HomeManager.ShowBallList");
+        Host.Command("click BallList.Click 3");
+        Assert.True(BallList.instance.purchaseBtn.activeSelf);
+        Host.Command("click BallList.PayDiamonds");
+        Assert.True(NeedDiamonds.instance != null);
+        Assert.False(CoreData.IsOpenBall(3));
+        Host.Command("key Escape");
+        CoreData.instance.SetDiamonds(80);
+        Host.Command("click BallList.PayDiamonds");
+        Assert.True(CoreData.IsOpenBall(3));
+        Assert.Equal(30, CoreData.instance.GetDiamonds());
+        Host.Command("click BallList.Click 6");
+        Assert.True(BallList.instance.videoBtn.activeSelf);
+        Host.Command("click BallList.PlayVideo");
+        Host.Command("seconds 3");
+        Assert.True(CoreData.IsOpenBall(6));
+        Assert.Equal("GamePlay", Engine.sceneName);
+    }
+
+    [Fact]
+    public void ImportsAnMp3AndPlaysIt()
+    {
+        string dir = Home();
+        string storage = Storage("Music/One.mp3", "Music/Two.mp3");
+        Import("Music", "One");
+        Host.Command("seconds 3");
+        string one = Path.Combine(storage, "Music", "One.mp3");
+        Assert.Contains(Util.Base64Encode(one), File.ReadAllText(Path.Combine(dir, "songlocal.csv")));
+        Assert.Equal("GamePlay", Engine.sceneName);
+        Assert.Equal(one, CoreData.instance.GetCurrentSong().path);
+        Assert.Equal(120, CoreData.instance.GetCurrentSong().bmp);
+
+        Host.Command("key Escape");
+        Host.Command("seconds 2");
+        Host.Command("click SongList.AddSong_Click");
+        Host.Command("frames 1");
+        Assert.Null(Row("One"));
+        Assert.NotNull(Row("Two"));
+        Assert.True(SongList.instance.items.ContainsKey(one));
+        Host.Command("click FileSelector.Up_Click");
+        Assert.NotNull(Row("Music"));
+    }
+
+    [Theory]
+    [InlineData(1, 60, 1, 60)]
+    [InlineData(0, 60, 3, 10)]
+    [InlineData(0, 40, 2, 40)]
+    public void ImportPriceByButtonType(int free, int diamonds, int buttonType, int left)
+    {
+        Home(() =>
+        {
+            PlayerPrefs.SetInt("FreeAddSong", free);
+            PlayerPrefs.SetInt("diamonds", diamonds);
+        });
+        Storage("Music/One.mp3");
+        Import("Music", "One");
+        Assert.Equal(buttonType, SongList.instance.buttonType);
+        Assert.Equal(left, CoreData.instance.GetDiamonds());
+        Assert.False(Configuration.FreeAddSongIsOn());
+    }
+
+    [Fact]
+    public void DebugFolderAddTakesEveryMp3()
+    {
+        Home(() => PlayerPrefs.SetInt("IsDebug", 1));
+        string storage = Storage("Music/One.mp3", "Music/Old/Two.mp3");
+        Host.Command("click SongList.AddSong_Click");
+        Host.Command("frames 1");
+        Assert.True(Row("Music").transform.Find("Add").gameObject.activeSelf);
+        Row("Music").Folder_Add();
+        Host.Command("frames 1");
+        Assert.True(FileSelector.instance == null);
+        Assert.True(SongList.instance.items.ContainsKey(Path.Combine(storage, "Music", "One.mp3")));
+        Assert.True(SongList.instance.items.ContainsKey(Path.Combine(storage, "Music", "Old", "Two.mp3")));
+    }
+
+    [Fact]
+    public void DeveloperPanelSwitchesListsAndResets()
+    {
+        Home();
+        Host.Command("click HomeManager.ShowDevInfo");
+        Host.Command("frames 1");
+        Transform menu = DevInfo.instance.transform.Find("Window/Menu");
+        foreach (string[] s in new[] { new[] { "DebugMode", "IsDebug" }, new[] { "Superpowered", "IsSuperpowered" }, new[] { "AutoPlay", "isAutoPlay" }, new[] { "ContentTool", "IsContentTool" } })
+        {
+            int was = PlayerPrefs.GetInt(s[1]);
+            Host.Command("click DevInfo." + s[0] + "_Click");
+            Assert.Equal(1 - was, PlayerPrefs.GetInt(s[1]));
+            Assert.Equal(was == 0, menu.Find(s[0] + "/Disable").gameObject.activeSelf);
+            Assert.Equal(was == 1, menu.Find(s[0] + "/Enable").gameObject.activeSelf);
+        }
+        Assert.Equal(1000, CoreData.instance.GetDiamonds());
+        Host.Command("click DevInfo.ShowSetting_Click");
+        string details = DevInfo.instance.transform.Find("Details/Scroll View/Viewport/Content/Text").GetComponent<UnityEngine.UI.Text>().text;
+        foreach (RemoteCfg.Key key in RemoteCfg.instance.RemoteDict.Keys)
+            Assert.Contains(key + ": ", details);
+        Host.Command("click DevInfo.ResetGame");
+        Host.Command("seconds 3");
+        Assert.Equal(15, CoreData.instance.GetDiamonds());
+        Assert.Equal(0, PlayerPrefs.GetInt("IsDebug"));
+    }
+
+    [Fact]
+    public void BackKeyClosesTopPopupThenPanelThenLeavesGame()
+    {
+        Home();
+        Assert.Contains("Container/Unity/Lock: LOCK", Host.Command("show"));
+        Host.Command("click HomeManager.ShowBallList");
+        Util.ShowPopUp("Shop");
+        Host.Command("key Escape");
+        Assert.Contains("popups: DailyGift\n", Host.Command("show"));
+        Host.Command("key Escape");
+        Assert.Contains("panels: HomeManager, BallList, TopBar\n", Host.Command("show"));
+        Host.Command("key Escape");
+        Assert.Contains("panels: HomeManager, Home, TopBar\n", Host.Command("show"));
+        Host.Command("click SongList.Play TrapHipHop.mp3");
+        Host.Command("seconds 3");
+        Assert.Equal("GamePlay", Engine.sceneName);
+        Host.Command("key Escape");
+        Host.Command("seconds 2");
+        Assert.Equal("Home", Engine.sceneName);
+    }
+}
