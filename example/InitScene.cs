@@ -11,7 +11,7 @@ public static class InitScene
     {
         List<GameObject> roots = new List<GameObject>();
 
-        GameObject canvas = Root("Canvas", roots);
+        Root("Canvas", roots);
 
         Configuration configuration = Root("Configuration", roots).AddComponent<Configuration>();
         configuration.defaultCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));

@@ -31,6 +31,7 @@ public class SceneFader : MonoBehaviour
         }
         else if (instance != null)
         {
+            instance.Start(); // the Init scene again (DevInfo.ResetGame): start over
             Destroy(gameObject);
         }
     }
@@ -43,6 +44,7 @@ public class SceneFader : MonoBehaviour
     IEnumerator StartGame()
     {
         isAnimated = true;
+        RemoteCfg.instance.EndLoad();
         while (!RemoteFilesData.instance.IsReady())
             yield return null;
         isAnimated = false;

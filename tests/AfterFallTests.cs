@@ -28,81 +28,75 @@ public class AfterFallTests
         return dir;
     }
 
-    // The ball hops (auto-played) up to `score` (set if it takes over 10 s), `stars` and `diamond` picked up
-    // (set), no perfect streak kept; then the finger drags it off the tiles.
+    // The ball hops (the finger held still) up to `score` (set if it takes over 10 s), `stars` and `diamond`
+    // picked up (set), no perfect streak kept; then the finger drags it off the tiles.
     static void Fall(int score, int stars = 0, int diamond = 0)
     {
-        Configuration.instance.isAutoPlay = true;
         Host.Command("press 540 900");
-        for (int i = 0; i < 600 && GameController.controller.score < score; i++)
+        for (int i = 0; i < 600 && GameController.controller.score < score && GameController.controller.game == GameStatus.LIVE; i++)
             Host.Command("frames 1");
         GameController.controller.score = score;
         GameController.controller.stars = stars;
         GameController.controller.diamond = diamond;
         GameController.controller.perfectCountMax = 0;
-        Configuration.instance.isAutoPlay = false;
         Host.Command("move 1080 900");
         for (int i = 0; i < 600 && GameController.controller.game == GameStatus.LIVE; i++)
             Host.Command("frames 1");
         Host.Command("release");
     }
 
-    static bool Active(GameObject go)
-    {
-        return go.activeInHierarchy;
-    }
-
     [Fact]
     public void ContinueSpendsTheRebornPriceAndPlaysOnFromTheSavedMusic()
     {
         Round(60);
-        Fall(20);
-        Assert.True(Active(UIController.ui.continueui));
+        Fall(12);
+        Assert.True(UIController.ui.continueui.activeSelf);
         Assert.Contains("Diamond/Price: -50", Host.Command("show"));
         Host.Command("click ContinueUI.ButtonDiamond_Click");
         Assert.Equal(10, CoreData.instance.GetDiamonds());
-        Assert.False(Active(UIController.ui.continueui));
-        Assert.True(Active(UIController.ui.gameui));
+        Assert.False(UIController.ui.continueui.activeSelf);
+        Assert.True(UIController.ui.gameui.activeSelf);
         Assert.Equal(1, GameController.controller.replayCount);
 
         float saved = Spawner.s.savedMusicTime;
-        Host.Command("tap 540 900");
+        Host.Command("seconds 2");      // the tiles fly in
+        Host.Command("press 540 900");
         Assert.Equal(GameStatus.LIVE, GameController.controller.game);
         Assert.InRange(SuperpoweredSDK.instance.GetPosition(), saved, saved + 0.1f);
-        Fall(25);
-        Assert.Equal(25, GameController.controller.score);
+        Host.Command("seconds 2");
+        Assert.InRange(GameController.controller.score, 13, 20);      // the round goes on
     }
 
     [Fact]
     public void ResultsCountTheScoreKeepTheBestAndGiveTheStarBonus()
     {
         string dir = Round(100);
-        Fall(30, 2, 12);
+        Fall(16, 2, 12);
         Host.Command("seconds 5");      // the countdown runs out
         string show = Host.Command("show");
-        Assert.Contains("GameCompleted/Score: 30", show);
-        Assert.Contains("GameCompleted/BestScore: 30", show);
+        Assert.Contains("GameCompleted/Score: 16", show);
+        Assert.Contains("GameCompleted/BestScore: 16", show);
         Assert.Contains("GameCompleted/Rank: --", show);
         Assert.Contains("GameCompleted/Diamonds/Text: +14", show);      // 12 picked up, a star bonus for each new star
-        Assert.True(Active(UIController.ui.gameover.GetComponent<GameCompletedUI>().star2));
+        Assert.True(UIController.ui.gameover.GetComponent<GameCompletedUI>().star2.activeSelf);
         Assert.Equal(100 + 14 + 10, CoreData.instance.GetDiamonds());   // and STARS_1 reached
 
         Host.Command("click GameCompletedUI.Rank_Click");
-        Assert.Contains("LeaderBoard(Clone)/BestScore: 30", Host.Command("show"));
+        Assert.Contains("LeaderBoard(Clone)/BestScore: 16", Host.Command("show"));
         Host.Command("key Escape");
         Assert.True(BoardManager.instance == null);
 
         Host.Command("click GameCompletedUI.Replay");
-        Assert.False(Active(UIController.ui.gameover));
+        Assert.False(UIController.ui.gameover.activeSelf);
         Assert.Equal(0, GameController.controller.score);
 
         Round(0, dir);              // a new launch: a lower score keeps the best, no new star, no bonus
-        Fall(20, 2);
+        Fall(12, 2);
         Host.Command("seconds 5");
         show = Host.Command("show");
-        Assert.Contains("GameCompleted/Score: 20", show);
-        Assert.Contains("GameCompleted/BestScore: 30", show);
-        Assert.Equal(30, CoreData.GetBestScore("TrapHipHop.mp3"));
+        Assert.Contains("GameCompleted/Score: 12", show);
+        Assert.Contains("GameCompleted/BestScore: 16", show);
+        Assert.Equal(16, CoreData.GetBestScore("TrapHipHop.mp3"));
         Assert.Equal(0, CoreData.instance.GetDiamonds());
 
         Host.Command("click GameCompletedUI.Share");
@@ -123,18 +117,19 @@ public class AfterFallTests
     public void RewardVideosGrantWhatWasAskedForOnce()
     {
         Round(30);
-        Fall(20, 0, 12);
+        RemoteCfg.instance.RemoteDict[RemoteCfg.Key.Ad_MaxGamesBetweenFS] = 1;
+        Fall(12, 0, 12);
         Host.Command("click ContinueUI.ButtonVideo_Click");
         Host.Command("frames 1");       // the video is watched, the activity answers
-        Assert.False(Active(UIController.ui.continueui));
+        Assert.False(UIController.ui.continueui.activeSelf);
         Assert.Equal(1, GameController.controller.replayCount);
         Assert.Equal(30, CoreData.instance.GetDiamonds());
 
         Configuration.instance.OnShowAdSuccess("1");    // no request pending: nothing more
         Assert.Equal(1, GameController.controller.replayCount);
 
-        Host.Command("tap 540 900");
-        Fall(25, 0, 12);
+        Host.Command("seconds 2");
+        Fall(14, 0, 12);
         Host.Command("seconds 5");
         Assert.Equal(42, CoreData.instance.GetDiamonds());
         Host.Command("click GameCompletedUI.X2Diamond_Click");
@@ -143,14 +138,17 @@ public class AfterFallTests
         Assert.Equal(24, GameController.controller.diamond);
 
         Assert.Contains(Engine.log, l => l.Contains("rad_click"));
+        Assert.DoesNotContain(Engine.log, l => l.Contains("fad_impression"));     // too soon after a reward video
     }
 
     [Fact]
     public void NextSongUnlocksByDiamondsAndByVideo()
     {
         Round(150);
-        Fall(20);
+        RemoteCfg.instance.RemoteDict[RemoteCfg.Key.Ad_MaxGamesBetweenFS] = 1;
+        Fall(12);
         Host.Command("seconds 5");
+        Assert.Contains(Engine.log, l => l.Contains("fad_impression"));       // an interstitial each game
         Assert.Contains("UnlockSong/Name: Unity", Host.Command("show"));
         Host.Command("click GameCompletedUI.NextSong_Click");
         Assert.Equal(50, CoreData.instance.GetDiamonds());
@@ -158,7 +156,7 @@ public class AfterFallTests
         Assert.Equal("GamePlay", Engine.sceneName);
         Assert.Equal("Unity", Spawner.s.song.name);
 
-        Fall(20);       // now Nightfall, a video song, is offered
+        Fall(12);       // now Nightfall, a video song, is offered
         Host.Command("seconds 5");
         Assert.Contains("UnlockSong/Name: Nightfall", Host.Command("show"));
         Host.Command("click GameCompletedUI.NextSong_Click");
@@ -209,7 +207,7 @@ public class AfterFallTests
     public void NeedMoreHandsBackToTheContinueScreen()
     {
         Round(0);
-        Fall(20);
+        Fall(12);
         Host.Command("click ContinueUI.ButtonDiamond_Click");
         Host.Command("frames 1");
         Assert.Contains("NeedDiamonds(Clone)/Price: 50", Host.Command("show"));
@@ -217,15 +215,15 @@ public class AfterFallTests
         Assert.True(NeedDiamonds.instance != null);
         Host.Command("key Escape");
         Assert.True(NeedDiamonds.instance == null);
-        Assert.True(Active(UIController.ui.gameover));
+        Assert.True(UIController.ui.gameover.activeSelf);
 
         Round(0);       // diamonds bought meanwhile: closing continues the round
-        Fall(20);
+        Fall(12);
         Host.Command("click ContinueUI.ButtonDiamond_Click");
         CoreData.instance.SetDiamonds(70);
         Host.Command("click NeedDiamonds.Close");
         Assert.Equal(20, CoreData.instance.GetDiamonds());
         Assert.Equal(1, GameController.controller.replayCount);
-        Assert.False(Active(UIController.ui.gameover));
+        Assert.False(UIController.ui.gameover.activeSelf);
     }
 }

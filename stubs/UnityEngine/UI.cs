@@ -51,7 +51,8 @@ namespace UnityEngine.UI
 
     public class Text : MaskableGraphic
     {
-        public string text = "";
+        [SerializeField] string m_Text = "";
+        public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
     }
 
     public class Selectable : UIBehaviour
