@@ -13,15 +13,15 @@ public static class GamePlayScene
     {
         List<GameObject> roots = new List<GameObject>();
 
-        Root("GameController", roots).AddComponent<GameController>();
+        Make.Root("GameController", roots).AddComponent<GameController>();
 
-        Camera camera = Root("Main Camera", roots).AddComponent<Camera>();
+        Camera camera = Make.Root("Main Camera", roots).AddComponent<Camera>();
         camera.tag = "MainCamera";
         camera.transform.position = new Vector3(0, 8, -7);
         camera.gameObject.AddComponent<Follow>();
 
-        GameObject ground = Root("Ground", roots);
-        Spawner spawner = Root("Spawner", roots).AddComponent<Spawner>();
+        GameObject ground = Make.Root("Ground", roots);
+        Spawner spawner = Make.Root("Spawner", roots).AddComponent<Spawner>();
         spawner.followCamera = camera.gameObject;
         for (int i = 0; i < 3; i++)
         {
@@ -29,15 +29,15 @@ public static class GamePlayScene
             part.sharedMaterial = new Material(Shader.Find("Standard"));
             spawner.groundParts.Add(part);
         }
-        spawner.roadOverlay = Root("RoadOverlay", roots).AddComponent<SpriteRenderer>();
+        spawner.roadOverlay = Make.Root("RoadOverlay", roots).AddComponent<SpriteRenderer>();
 
-        GameObject ballObj = Root("Ball", roots);
+        GameObject ballObj = Make.Root("Ball", roots);
         ballObj.tag = "Ball";
         ballObj.AddComponent<SphereCollider>();
         Ball ball = ballObj.AddComponent<Ball>();
         ball.mr = ballObj.AddComponent<MeshRenderer>();
 
-        GameItems items = Root("GameItems", roots).AddComponent<GameItems>();
+        GameItems items = Make.Root("GameItems", roots).AddComponent<GameItems>();
         items.starManager = Make.Add<StarManager>("Star", items.transform);
         items.trailParticleSystem = Make.Add<ParticleSystem>("Trail", items.transform);
         items.brokenEffect = Make.Add<ParticleSystem>("Broken", items.transform);
@@ -51,7 +51,7 @@ public static class GamePlayScene
         diamond.gameObject.AddComponent<BoxCollider>().size = new Vector3(1.5f, 2, 1.5f);
         diamond.effect = Make.Add<ParticleSystem>("Effect", diamond.transform);
 
-        GameObject canvas = Root("Canvas", roots);
+        GameObject canvas = Make.Root("Canvas", roots);
         GameObject background = Make.Obj("Background", canvas.transform);
         spawner.skinSet = new SkinSet[2];
         spawner.colorSub = new[] { new Color(0.2f, 0.4f, 0.8f), new Color(0.8f, 0.3f, 0.5f) };
@@ -67,7 +67,7 @@ public static class GamePlayScene
         topBar.diamondText = Make.Text("Diamonds", topBar.transform);
         topBar.scoreText = Make.Text("Score", topBar.transform);
 
-        UIController ui = Root("UIController", roots).AddComponent<UIController>();
+        UIController ui = Make.Root("UIController", roots).AddComponent<UIController>();
         ui.songName = Make.Text("SongName", canvas.transform);
 
         GameUI gameUI = Make.Add<GameUI>("GameUI", canvas.transform);
@@ -87,14 +87,6 @@ public static class GamePlayScene
 
         foreach (GameObject root in roots)
             root.SetActive(true);
-    }
-
-    static GameObject Root(string name, List<GameObject> roots)
-    {
-        GameObject go = Make.Obj(name);
-        go.SetActive(false);
-        roots.Add(go);
-        return go;
     }
 
     static GameObject Continue(Transform canvas)

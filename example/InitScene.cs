@@ -11,15 +11,15 @@ public static class InitScene
     {
         List<GameObject> roots = new List<GameObject>();
 
-        Root("Canvas", roots);
+        Make.Root("Canvas", roots);
 
-        Configuration configuration = Root("Configuration", roots).AddComponent<Configuration>();
+        Configuration configuration = Make.Root("Configuration", roots).AddComponent<Configuration>();
         configuration.defaultCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
 
-        Root("RemoteCfg", roots).AddComponent<RemoteCfg>();
-        Root("RemoteFilesData", roots).AddComponent<RemoteFilesData>();
+        Make.Root("RemoteCfg", roots).AddComponent<RemoteCfg>();
+        Make.Root("RemoteFilesData", roots).AddComponent<RemoteFilesData>();
 
-        CoreData coreData = Root("CoreData", roots).AddComponent<CoreData>();
+        CoreData coreData = Make.Root("CoreData", roots).AddComponent<CoreData>();
         coreData.ballGradient = new Gradient[balls];
         for (int i = 0; i < balls; i++)
         {
@@ -30,25 +30,25 @@ public static class InitScene
         }
         coreData.achievementList = AfterFall.Achievements();
 
-        Root("SuperpoweredSDK", roots).AddComponent<SuperpoweredSDK>();
+        Make.Root("SuperpoweredSDK", roots).AddComponent<SuperpoweredSDK>();
 
-        GameObject sound = Root("SoundManager", roots);
+        GameObject sound = Make.Root("SoundManager", roots);
         sound.AddComponent<SoundManager>();
         sound.AddComponent<AudioPlayer>();
 
-        Root("AnalyticHelper", roots).AddComponent<AnalyticHelper>();
+        Make.Root("AnalyticHelper", roots).AddComponent<AnalyticHelper>();
 
-        GameObject ads = Root("AdsManager", roots);
+        GameObject ads = Make.Root("AdsManager", roots);
         ads.AddComponent<AppsFlyerInit>().appsFlyerKey = "APPSFLYER_DEV_KEY";
         ads.AddComponent<AdsManager>().adn.androidAppKey = "IRONSOURCE_APP_KEY";
 
-        Root("FirebaseSDK", roots).AddComponent<FirebaseSDK>();
-        Root("InAppPurchaser", roots).AddComponent<InAppPurchaser>();
-        Root("LocalizationManager", roots).AddComponent<LocalizationManager>();
-        Root("CoreUser", roots).AddComponent<CoreUser>();
+        Make.Root("FirebaseSDK", roots).AddComponent<FirebaseSDK>();
+        Make.Root("InAppPurchaser", roots).AddComponent<InAppPurchaser>();
+        Make.Root("LocalizationManager", roots).AddComponent<LocalizationManager>();
+        Make.Root("CoreUser", roots).AddComponent<CoreUser>();
 
         // the loader's overlay: a fade over the screen and the download bar
-        SceneFader fader = Root("SceneFader", roots).AddComponent<SceneFader>();
+        SceneFader fader = Make.Root("SceneFader", roots).AddComponent<SceneFader>();
         fader.fade = Make.Image("Fade", fader.transform);
         fader.fade.color = new Color(0, 0, 0, 0);
         fader.fade.gameObject.SetActive(false);
@@ -60,14 +60,6 @@ public static class InitScene
 
         foreach (GameObject root in roots)
             root.SetActive(true);
-    }
-
-    static GameObject Root(string name, List<GameObject> roots)
-    {
-        GameObject go = Make.Obj(name);
-        go.SetActive(false);
-        roots.Add(go);
-        return go;
     }
 
     public static void RegisterPrefabs()

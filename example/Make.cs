@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -9,6 +10,15 @@ public static class Make
 		GameObject go = new GameObject(name);
 		if (parent != null)
 			go.transform.SetParent(parent, false);
+		return go;
+	}
+
+	// a scene root, inactive until the scene is built (then Awake runs, as when Unity loads a scene)
+	public static GameObject Root(string name, List<GameObject> roots)
+	{
+		GameObject go = Obj(name);
+		go.SetActive(false);
+		roots.Add(go);
 		return go;
 	}
 

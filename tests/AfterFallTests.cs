@@ -24,7 +24,6 @@ public class AfterFallTests
         Host.Command("seconds 3");
         Assert.Equal("GamePlay", Engine.sceneName);
         CoreData.instance.SetDiamonds(diamonds);
-        CoreData.instance.achievementList = AfterFall.Achievements();
         return dir;
     }
 
