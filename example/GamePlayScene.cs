@@ -197,7 +197,7 @@ public static class GamePlayScene
             + ", speed x" + F(ball.timeScale) + (ball.endlessMode > 0 ? ", endless " + ball.endlessMode : "")
             + (Time.timeScale == 0 ? ", paused" : ""));
         sb.AppendLine("ball: x " + F(p.x) + ", y " + F(p.y) + ", z " + F(p.z) + (ball.gameObject.activeSelf ? "" : ", fallen"));
-        sb.AppendLine("music: " + F(SuperpoweredSDK.instance.GetPosition()) + " s" + (SuperpoweredSDK.instance.IsPlaying() ? ", playing" : ""));
+        sb.AppendLine("music: " + F(SuperpoweredSDK.instance.GetPosition()) + " s" + (SuperpoweredSDK.instance.IsPlaying() ? ", playing" : "") + ", volume " + F(SuperpoweredSDK.instance.GetVolume()));
         IEnumerable<Platform> ahead = Object.FindObjectsOfType<Platform>()
             .Where(t => t.transform.position.z >= p.z - 1).OrderBy(t => t.transform.position.z).Take(8);
         foreach (Platform t in ahead)

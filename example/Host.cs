@@ -59,11 +59,17 @@ public static class Host
                     if (!type.ContainsGenericParameters)
                         foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                             if (!f.IsLiteral && !f.IsInitOnly)
-                                statics[f] = f.GetValue(null);
+                                statics[f] = Fresh(f.GetValue(null));
             return;
         }
         foreach (var s in statics)
-            s.Key.SetValue(null, s.Value);
+            s.Key.SetValue(null, Fresh(s.Value));
+    }
+
+    // a static list or dictionary starts as it was at the first launch, not as the last run left it
+    static object Fresh(object value)
+    {
+        return value is System.Collections.ICollection c && !(value is Array) ? Activator.CreateInstance(value.GetType(), c) : value;
     }
 
     public static string Command(string line)

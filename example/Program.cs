@@ -24,7 +24,7 @@ public static class Program
                 seed = int.Parse(args[++i]);
             else if (args[i] == "--storage")
                 storage = args[++i];
-            else if (Array.IndexOf(commands, args[i]) >= 0 || lines.Count == 0)
+            else if (Array.IndexOf(commands, args[i].Split(' ')[0]) >= 0 || lines.Count == 0)
                 lines.Add(args[i]);
             else
                 lines[lines.Count - 1] += " " + args[i];

@@ -329,12 +329,13 @@ namespace UnityEngine
             }
         }
 
-        // Superpowered's player: loads a local mp3 (its length through NLayer) and keeps a play position in ms.
+        // Superpowered's player: loads a local mp3 (its length through NLayer) and keeps a play position in ms and a volume.
         // onSuperpoweredLoadMusicResult: -1 nothing loaded, 1 the file could not be read, 2 loaded.
         internal class MusicPlay
         {
             static readonly PlayClock clock = new PlayClock();
             static int result = -1;
+            static float volume = 1;
 
             public static string SetContext(Activity activity)
             {
@@ -346,6 +347,7 @@ namespace UnityEngine
                 clock.Stop();
                 clock.length = 0;
                 clock.speed = 1;
+                volume = 1;
                 result = -1;
                 return "";
             }
@@ -382,6 +384,7 @@ namespace UnityEngine
             public static string onSuperpoweredPlay()
             {
                 clock.Play();
+                Debug.Log("MusicPlay: play at " + clock.position + " s, volume " + volume);
                 return "";
             }
 
@@ -419,6 +422,7 @@ namespace UnityEngine
 
             public static string onSuperpoweredSetVolume(float volume)
             {
+                MusicPlay.volume = volume;
                 return "";
             }
 

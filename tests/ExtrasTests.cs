@@ -1,0 +1,278 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using UnityEngine;
+using Xunit;
+
+// Purchases, music and sound settings, sound effects, analytics and notifications, the content tool.
+public class ExtrasTests
+{
+    static string NewDir()
+    {
+        return Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
+    }
+
+    // A later launch (the intro done) on the home screen, with the prefs the test sets first.
+    static string Home(Action prefs = null)
+    {
+        string dir = NewDir();
+        Host.Start(dir);
+        PlayerPrefs.SetInt("intro", 0);
+        prefs?.Invoke();
+        Relaunch(dir);
+        Assert.Equal("Home", Engine.sceneName);
+        return dir;
+    }
+
+    static void Relaunch(string dir)
+    {
+        Host.Command("quit");
+        Host.Start(dir);
+        Host.Command("seconds 2");
+    }
+
+    // A round of Trap Hip Hop: the finger held still, then dragged off the tiles, on to the results.
+    static void Round()
+    {
+        Util.GoToGamePlay("TrapHipHop.mp3");
+        Host.Command("seconds 3");
+        Host.Command("press 540 900");
+        Host.Command("seconds 3");
+        Host.Command("move 1080 900");
+        Host.Command("seconds 3");
+        Host.Command("release");
+        Host.Command("seconds 8");
+        Assert.True(UIController.ui.gameover.activeSelf);
+    }
+
+    // The endings of the log lines that start with prefix, space separated.
+    static string Ends(string prefix)
+    {
+        return string.Join(" ", Engine.log.Where(l => l.StartsWith(prefix)).Select(l => l.Substring(prefix.Length)));
+    }
+
+    // The Android side answering a pay request paid.
+    static void Paid(string payId)
+    {
+        Engine.UnitySendMessage("Configuration", "OnPaySuccess", payId);
+        Host.Command("frames 1");
+    }
+
+    static SONGTYPE Type(string path)
+    {
+        return CoreData.GetSongType(path, RemoteFilesData.instance.songList[path].type);
+    }
+
+    [Fact]
+    public void PayRequestsAreAnsweredUnpaidAndGrantNothing()
+    {
+        Home(() => PlayerPrefs.SetInt("diamonds", 30));
+        Host.Command("click InAppPurchaser.BuyProduct 2");
+        Host.Command("click SongList.Play Unity.mp3");
+        Host.Command("frames 1");
+        Assert.Contains("Activity: pay 0 not paid", Engine.log);
+        Assert.Contains("OnPayFail=0", Engine.log);
+        Assert.Contains("OnPayFail=5", Engine.log);
+        Assert.Contains("diamonds: 30", Host.Command("show"));
+        Assert.Equal(SONGTYPE.LOCK, Type("Unity.mp3"));
+        Assert.Equal(0, PlayerPrefs.GetInt("noads"));
+    }
+
+    [Theory]
+    [InlineData("0", 120)]
+    [InlineData("1", 250)]
+    [InlineData("2", 400)]
+    [InlineData("3", 800)]
+    public void PaidDiamondPacksGiveWhatPaysMadeWhileClosedGive(string payId, int diamonds)
+    {
+        Home(() => PlayerPrefs.SetInt("diamonds", 30));
+        Paid(payId);
+        Assert.Equal(30 + diamonds, CoreData.instance.GetDiamonds());
+        Configuration.AddExMoney(payId + ",," + payId);
+        Assert.Equal(30 + 3 * diamonds, CoreData.instance.GetDiamonds());
+    }
+
+    [Fact]
+    public void PaidSongsAndNoAds()
+    {
+        Home();
+        Host.Command("click SongList.Play Unity.mp3");
+        Paid("5");
+        Assert.Equal(SONGTYPE.OPEN, Type("Unity.mp3"));
+        Assert.Equal(SONGTYPE.LOCK, Type("Sunrise.mp3"));
+        Assert.False(SongList.instance.items["Unity.mp3"].transform.Find("Lock").gameObject.activeSelf);
+        Paid("4");
+        Assert.Equal(SONGTYPE.OPEN, Type("Sunrise.mp3"));
+        Assert.Equal(SONGTYPE.VIDEO, Type("Nightfall.mp3"));
+        Paid("-1");
+        Assert.Equal(1, PlayerPrefs.GetInt("noads"));
+    }
+
+    [Fact]
+    public void MusicAndSoundSettingsHoldAcrossRunsAndRuleTheRound()
+    {
+        string dir = Home();
+        Engine.log.Clear();
+        for (int i = 0; i < 5; i++)
+            Host.Command("click SoundManager.PlayStar");
+        Assert.Equal("0 1 2 3 0", string.Join(" ", Engine.log.Where(l => l.StartsWith("SoundPool: play star.mp3")).Select(l => l.Split(' ')[5])));      // four channels in turn
+        Host.Command("click Configuration.SetMusic false");
+        Host.Command("click Configuration.SetSound false");
+
+        Relaunch(dir);
+        Round();
+        Assert.Contains(Engine.log, l => l.StartsWith("MusicPlay: play at ") && l.EndsWith(", volume 0"));
+        Assert.DoesNotContain(Engine.log, l => l.StartsWith("SoundPool: play"));
+
+        Host.Command("click Configuration.SetMusic true");
+        Host.Command("click Configuration.SetSound true");
+        Engine.log.Clear();
+        Round();
+        Assert.Contains(Engine.log, l => l.StartsWith("MusicPlay: play at ") && l.EndsWith(", volume 1"));
+        Assert.Contains(Engine.log, l => l.StartsWith("SoundPool: play die.mp3"));
+    }
+
+    [Fact]
+    public void EventsNotificationsAndAdminLog()
+    {
+        string dir = NewDir();
+        Host.Start(dir);
+        Host.Command("seconds 5");
+        var n = UTNotifications.Manager.Instance.scheduled;
+        Assert.Equal("1 2 3 4", string.Join(" ", n.Select(x => x.id)));
+        Assert.Equal("1 3 6 9", string.Join(" ", n.Select(x => x.triggerInSeconds / 86400)));
+        Assert.Equal("0 9 9 9", string.Join(" ", n.Select(x => x.intervalSeconds / 86400)));
+        Assert.Contains(Engine.log, l => l.StartsWith("Analytics: song_start song_id=TrapHipHop.mp3"));
+        Assert.Contains(AnalyticHelper.queueData, e => e.Key == "song_start");      // Firebase is off: kept for later
+
+        PlayerPrefs.SetInt("IsAdmin", 1);
+        Relaunch(dir);
+        Assert.DoesNotContain(Engine.log, l => l.StartsWith("UTNotifications: notification"));      // once only
+        Round();
+        foreach (string e in new[] { "song_start", "song_result", "screen" })
+            Assert.Contains(Engine.log, l => l.StartsWith("FirebaseEvent: " + e + "{"));
+        Assert.DoesNotContain(Engine.log, l => l.StartsWith("Analytics: song_"));
+
+        Util.GoToHome();
+        Host.Command("seconds 2");
+        GameObject item = SongList.instance.items["Unity.mp3"];
+        UTNotifications.Manager.Instance.NotificationClicked(5);
+        Host.Command("frames 1");
+        Assert.True(item == null);
+        Assert.Equal(4, SongList.instance.items.Count);
+        Assert.Contains("Analytics: Notifications_Click ID=5", Engine.log);
+    }
+
+    [Fact]
+    public void AppsFlyerCountsAdsInBuckets()
+    {
+        Host.Start(NewDir());
+        PlayerPrefs.SetInt("IsAdmin", 1);
+        for (int i = 0; i < 17; i++)
+            AppsFlyerInit.TrackAd(AppsFlyerInit.KEY.video_ads);
+        for (int i = 0; i < 7; i++)
+            AppsFlyerInit.TrackAdBanner(AppsFlyerInit.KEY.banner_ad_click);
+        Assert.Equal("1 5 5 5 5 10 10 10 10 10 15 15 15 15 15 N N", Ends("AppflyerEvent: video_ads_"));
+        Assert.Equal("1 5 5 5 5 N N", Ends("AppflyerEvent: banner_ad_click_"));
+        Assert.Equal(17, PlayerPrefs.GetInt("COUNT_video_ads"));
+    }
+
+    [Fact]
+    public void EachLaunchAndEachReturnAfterHalfAnHourIsASession()
+    {
+        string dir = NewDir();
+        Host.Start(dir);
+        PlayerPrefs.SetInt("IsAdmin", 1);
+        Host.Command("seconds 5");
+        Assert.Equal(1, PlayerPrefs.GetInt("Session_ID"));
+        Assert.Equal("", Ends("AppflyerEvent: new_session_"));
+        Relaunch(dir);
+        Host.Command("pause");
+        AnalyticHelper.instance.lastActiveTime = DateTime.Now.AddMinutes(-31);
+        Host.Command("resume");
+        Host.Command("pause");
+        Host.Command("resume");
+        Assert.Equal("2 3", Ends("AppflyerEvent: new_session_"));
+        PlayerPrefs.SetInt("Session_ID", 10);
+        Relaunch(dir);
+        Assert.Equal("N", Ends("AppflyerEvent: new_session_"));
+        Assert.Equal(11, PlayerPrefs.GetInt("Session_ID"));
+    }
+
+    [Fact]
+    public void ContentToolListsTheServersSongsAndPlaysThemFromThere()
+    {
+        string dir = Home();
+        TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+        free.Stop();
+        HttpListener http = new HttpListener();
+        http.Prefixes.Add(url);
+        http.Start();
+        string assets = Path.Combine(Application.dataPath, "StreamingAssets");
+        Task.Run(() =>
+        {
+            while (true)
+            {
+                HttpListenerContext c = http.GetContext();
+                c.Response.OutputStream.Write(File.ReadAllBytes(Path.Combine(assets, c.Request.Url.AbsolutePath.Substring(1))));
+                c.Response.Close();
+            }
+        });
+        string list = Path.Combine(dir, "content.json");
+        File.WriteAllText(list, "[{\"songName\":\"Hop Along\",\"singer\":\"Band\",\"urlSong\":\"" + url + "Unity.mp3\",\"urlContent\":\"\",\"lastUpdated\":\"2020-01-01\"}]");
+        Environment.SetEnvironmentVariable("PROGRAM_CONTENT_LIST", list);
+        try
+        {
+            Host.Command("click HomeManager.ShowDevInfo");
+            Host.Command("frames 1");
+            Host.Command("click DevInfo.ContentTool_Click");
+            Host.Command("click DevInfo.Close");
+            Assert.Contains("SongList/Container/1. Hop Along/Name: 1. Hop Along", Host.Command("show"));
+            Assert.Equal("1.mp3", SongList.instance.items.Keys.Single());
+            Host.Command("click SongList.Play 1.mp3");
+            Host.Command("seconds 3");
+            Assert.Equal("GamePlay", Engine.sceneName);
+            Assert.Equal("1.mp3", CoreData.instance.GetCurrentSong().path);
+            Assert.Equal(File.ReadAllBytes(Path.Combine(assets, "Unity.mid")), File.ReadAllBytes(Path.Combine(dir, "1.mid")));
+            Assert.True(RemoteFilesData.instance.noteDatas.Count > 0);
+
+            Relaunch(dir);      // content-tool mode holds: the list comes from the server again
+            Assert.Equal("1.mp3", RemoteFilesData.instance.songList.Keys.Single());
+            Assert.Contains("song: 1. Hop Along", Host.Command("show"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PROGRAM_CONTENT_LIST", null);
+            http.Stop();
+        }
+    }
+
+    [Theory]
+    [InlineData(null, "Content Tool Failed: 01 times\n Error: PROGRAM_CONTENT_LIST is not set")]
+    [InlineData("missing", "Content Tool Failed: 01 times\n Error: no content list at ")]
+    [InlineData("{", "Content Tool Failed: 01 times\n Error: ")]
+    [InlineData("[]", "Content Tool Load Empty Song")]
+    public void ContentToolFailureShowsWhy(string content, string message)
+    {
+        string dir = Home();
+        string list = Path.Combine(dir, "content.json");
+        if (content != null && content != "missing")
+            File.WriteAllText(list, content);
+        Environment.SetEnvironmentVariable("PROGRAM_CONTENT_LIST", content == null ? null : list);
+        try
+        {
+            RemoteFilesData.instance.LoadSongWithContentTool();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PROGRAM_CONTENT_LIST", null);
+        }
+        Assert.StartsWith(message, MessagePopup.instance.text.text);
+        Assert.Empty(RemoteFilesData.instance.songList);
+    }
+}
