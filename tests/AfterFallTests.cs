@@ -12,14 +12,12 @@ public class AfterFallTests
     {
         if (dir == null)
         {
-            dir = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
+            dir = Launch.NewDir();
             Host.Start(dir);
             PlayerPrefs.SetInt("intro", 0);
             PlayerPrefs.SetString("balls", string.Concat(Enumerable.Range(1, InitScene.balls).Select(i => "," + i + ",")));
         }
-        Host.Command("quit");
-        Host.Start(dir);
-        Host.Command("seconds 2");
+        Launch.Again(dir);
         Util.GoToGamePlay("TrapHipHop.mp3");
         Host.Command("seconds 3");
         Assert.Equal("GamePlay", Engine.sceneName);

@@ -10,30 +10,6 @@ using Xunit;
 // Purchases, music and sound settings, sound effects, analytics and notifications, the content tool.
 public class ExtrasTests
 {
-    static string NewDir()
-    {
-        return Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
-    }
-
-    // A later launch (the intro done) on the home screen, with the prefs the test sets first.
-    static string Home(Action prefs = null)
-    {
-        string dir = NewDir();
-        Host.Start(dir);
-        PlayerPrefs.SetInt("intro", 0);
-        prefs?.Invoke();
-        Relaunch(dir);
-        Assert.Equal("Home", Engine.sceneName);
-        return dir;
-    }
-
-    static void Relaunch(string dir)
-    {
-        Host.Command("quit");
-        Host.Start(dir);
-        Host.Command("seconds 2");
-    }
-
     // A round of Trap Hip Hop: the finger held still, then dragged off the tiles, on to the results.
     static void Round()
     {
@@ -69,7 +45,7 @@ public class ExtrasTests
     [Fact]
     public void PayRequestsAreAnsweredUnpaidAndGrantNothing()
     {
-        Home(() => PlayerPrefs.SetInt("diamonds", 30));
+        Launch.Home(() => PlayerPrefs.SetInt("diamonds", 30));
         Host.Command("click InAppPurchaser.BuyProduct 2");
         Host.Command("click SongList.Play Unity.mp3");
         Host.Command("frames 1");
@@ -88,7 +64,7 @@ public class ExtrasTests
     [InlineData("3", 800)]
     public void PaidDiamondPacksGiveWhatPaysMadeWhileClosedGive(string payId, int diamonds)
     {
-        Home(() => PlayerPrefs.SetInt("diamonds", 30));
+        Launch.Home(() => PlayerPrefs.SetInt("diamonds", 30));
         Paid(payId);
         Assert.Equal(30 + diamonds, CoreData.instance.GetDiamonds());
         Configuration.AddExMoney(payId + ",," + payId);
@@ -98,7 +74,7 @@ public class ExtrasTests
     [Fact]
     public void PaidSongsAndNoAds()
     {
-        Home();
+        Launch.Home();
         Host.Command("click SongList.Play Unity.mp3");
         Paid("5");
         Assert.Equal(SONGTYPE.OPEN, Type("Unity.mp3"));
@@ -114,7 +90,7 @@ public class ExtrasTests
     [Fact]
     public void MusicAndSoundSettingsHoldAcrossRunsAndRuleTheRound()
     {
-        string dir = Home();
+        string dir = Launch.Home();
         Engine.log.Clear();
         for (int i = 0; i < 5; i++)
             Host.Command("click SoundManager.PlayStar");
@@ -122,7 +98,7 @@ public class ExtrasTests
         Host.Command("click Configuration.SetMusic false");
         Host.Command("click Configuration.SetSound false");
 
-        Relaunch(dir);
+        Launch.Again(dir);
         Round();
         Assert.Contains(Engine.log, l => l.StartsWith("MusicPlay: play at ") && l.EndsWith(", volume 0"));
         Assert.DoesNotContain(Engine.log, l => l.StartsWith("SoundPool: play"));
@@ -138,7 +114,7 @@ public class ExtrasTests
     [Fact]
     public void EventsNotificationsAndAdminLog()
     {
-        string dir = NewDir();
+        string dir = Launch.NewDir();
         Host.Start(dir);
         Host.Command("seconds 5");
         var n = UTNotifications.Manager.Instance.scheduled;
@@ -149,7 +125,7 @@ public class ExtrasTests
         Assert.Contains(AnalyticHelper.queueData, e => e.Key == "song_start");      // Firebase is off: kept for later
 
         PlayerPrefs.SetInt("IsAdmin", 1);
-        Relaunch(dir);
+        Launch.Again(dir);
         Assert.DoesNotContain(Engine.log, l => l.StartsWith("UTNotifications: notification"));      // once only
         Round();
         foreach (string e in new[] { "song_start", "song_result", "screen" })
@@ -169,7 +145,7 @@ public class ExtrasTests
     [Fact]
     public void AppsFlyerCountsAdsInBuckets()
     {
-        Host.Start(NewDir());
+        Host.Start(Launch.NewDir());
         PlayerPrefs.SetInt("IsAdmin", 1);
         for (int i = 0; i < 17; i++)
             AppsFlyerInit.TrackAd(AppsFlyerInit.KEY.video_ads);
@@ -183,13 +159,13 @@ public class ExtrasTests
     [Fact]
     public void EachLaunchAndEachReturnAfterHalfAnHourIsASession()
     {
-        string dir = NewDir();
+        string dir = Launch.NewDir();
         Host.Start(dir);
         PlayerPrefs.SetInt("IsAdmin", 1);
         Host.Command("seconds 5");
         Assert.Equal(1, PlayerPrefs.GetInt("Session_ID"));
         Assert.Equal("", Ends("AppflyerEvent: new_session_"));
-        Relaunch(dir);
+        Launch.Again(dir);
         Host.Command("pause");
         AnalyticHelper.instance.lastActiveTime = DateTime.Now.AddMinutes(-31);
         Host.Command("resume");
@@ -197,7 +173,7 @@ public class ExtrasTests
         Host.Command("resume");
         Assert.Equal("2 3", Ends("AppflyerEvent: new_session_"));
         PlayerPrefs.SetInt("Session_ID", 10);
-        Relaunch(dir);
+        Launch.Again(dir);
         Assert.Equal("N", Ends("AppflyerEvent: new_session_"));
         Assert.Equal(11, PlayerPrefs.GetInt("Session_ID"));
     }
@@ -205,7 +181,7 @@ public class ExtrasTests
     [Fact]
     public void ContentToolListsTheServersSongsAndPlaysThemFromThere()
     {
-        string dir = Home();
+        string dir = Launch.Home();
         TcpListener free = new TcpListener(IPAddress.Loopback, 0);
         free.Start();
         string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
@@ -241,7 +217,7 @@ public class ExtrasTests
             Assert.Equal(File.ReadAllBytes(Path.Combine(assets, "Unity.mid")), File.ReadAllBytes(Path.Combine(dir, "1.mid")));
             Assert.True(RemoteFilesData.instance.noteDatas.Count > 0);
 
-            Relaunch(dir);      // content-tool mode holds: the list comes from the server again
+            Launch.Again(dir);      // content-tool mode holds: the list comes from the server again
             Assert.Equal("1.mp3", RemoteFilesData.instance.songList.Keys.Single());
             Assert.Contains("song: 1. Hop Along", Host.Command("show"));
         }
@@ -259,7 +235,7 @@ public class ExtrasTests
     [InlineData("[]", "Content Tool Load Empty Song")]
     public void ContentToolFailureShowsWhy(string content, string message)
     {
-        string dir = Home();
+        string dir = Launch.Home();
         string list = Path.Combine(dir, "content.json");
         if (content != null && content != "missing")
             File.WriteAllText(list, content);

@@ -7,29 +7,10 @@ using Xunit;
 // The home screen: daily gift, ball shop, local songs, developer panel, back key.
 public class HomeTests
 {
-    static string NewDir()
-    {
-        return Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
-    }
-
-    // A later launch (the intro done) on the home screen, with the prefs the test sets first.
-    static string Home(Action prefs = null)
-    {
-        string dir = NewDir();
-        Host.Start(dir);
-        PlayerPrefs.SetInt("intro", 0);
-        prefs?.Invoke();
-        Host.Command("quit");
-        Host.Start(dir);
-        Host.Command("seconds 2");
-        Assert.Equal("Home", Engine.sceneName);
-        return dir;
-    }
-
     // A device storage root holding the given mp3 files (paths relative to it).
     static string Storage(params string[] files)
     {
-        string root = NewDir();
+        string root = Launch.NewDir();
         foreach (string file in files)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, file)));
@@ -56,7 +37,7 @@ public class HomeTests
     [Fact]
     public void DailyGiftGivesDayOneOnceADay()
     {
-        Home(() => PlayerPrefs.SetInt("diamonds", 5));
+        Launch.Home(() => PlayerPrefs.SetInt("diamonds", 5));
         Assert.Contains("popups: DailyGift", Host.Command("show"));
         Assert.True(DailyGift.instance.claimBtn.activeSelf);
         Host.Command("click DailyGift.Claim");
@@ -76,7 +57,7 @@ public class HomeTests
     [InlineData(4, -1, 0)]  // after day five: day 1 again
     public void DailyGiftActiveDay(int lastDay, int daysAgo, int day)
     {
-        Host.Start(NewDir());
+        Host.Start(Launch.NewDir());
         Configuration.SetDailyGift(lastDay, DateTime.Now.AddDays(daysAgo).ToString());
         Assert.Equal(day, DailyGift.GetActiveDay());
     }
@@ -84,7 +65,7 @@ public class HomeTests
     [Fact]
     public void DayFiveWinsASongToPlay()
     {
-        Home(() =>
+        Launch.Home(() =>
         {
             Configuration.SetDailyGift(3, DateTime.Now.AddDays(-1).ToString());
             string song = "{\"type\":\"LOCK\",\"fullPath\":\"file://" + Application.dataPath + "/StreamingAssets/TrapHipHop.mp3\"}";
@@ -101,7 +82,7 @@ public class HomeTests
     [Fact]
     public void BallShopBuysWithDiamondsOrVideo()
     {
-        Home(() => PlayerPrefs.SetInt("diamonds", 30));
+        Launch.Home(() => PlayerPrefs.SetInt("diamonds", 30));
         Host.Command("click HomeManager.ShowBallList");
         Host.Command("click BallList.Click 3");
         Assert.True(BallList.instance.purchaseBtn.activeSelf);
@@ -124,7 +105,7 @@ public class HomeTests
     [Fact]
     public void ImportsAnMp3AndPlaysIt()
     {
-        string dir = Home();
+        string dir = Launch.Home();
         string storage = Storage("Music/One.mp3", "Music/Two.mp3");
         Import("Music", "One");
         Host.Command("seconds 3");
@@ -151,7 +132,7 @@ public class HomeTests
     [InlineData(0, 40, 2, 40)]
     public void ImportPriceByButtonType(int free, int diamonds, int buttonType, int left)
     {
-        Home(() =>
+        Launch.Home(() =>
         {
             PlayerPrefs.SetInt("FreeAddSong", free);
             PlayerPrefs.SetInt("diamonds", diamonds);
@@ -166,7 +147,7 @@ public class HomeTests
     [Fact]
     public void DebugFolderAddTakesEveryMp3()
     {
-        Home(() => PlayerPrefs.SetInt("IsDebug", 1));
+        Launch.Home(() => PlayerPrefs.SetInt("IsDebug", 1));
         string storage = Storage("Music/One.mp3", "Music/Old/Two.mp3");
         Host.Command("click SongList.AddSong_Click");
         Host.Command("frames 1");
@@ -181,7 +162,7 @@ public class HomeTests
     [Fact]
     public void DeveloperPanelSwitchesListsAndResets()
     {
-        Home();
+        Launch.Home();
         Host.Command("click HomeManager.ShowDevInfo");
         Host.Command("frames 1");
         Transform menu = DevInfo.instance.transform.Find("Window/Menu");
@@ -207,7 +188,7 @@ public class HomeTests
     [Fact]
     public void BackKeyClosesTopPopupThenPanelThenLeavesGame()
     {
-        Home();
+        Launch.Home();
         Assert.Contains("Container/Unity/Lock: LOCK", Host.Command("show"));
         Host.Command("click HomeManager.ShowBallList");
         Util.ShowPopUp("Shop");

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -9,7 +7,7 @@ public class PlayTests
     // The first launch: the tutorial song's game screen, ready for the first touch.
     static void Game(bool autoPlay = false)
     {
-        Host.Start(Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N")));
+        Host.Start(Launch.NewDir());
         PlayerPrefs.SetInt("isAutoPlay", autoPlay ? 1 : 0);
         Host.Command("seconds 5");
         Assert.Equal("GamePlay", Engine.sceneName);

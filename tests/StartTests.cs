@@ -11,11 +11,6 @@ using Xunit;
 // Start the game and get a song ready: the Init scene, the loader, the bundled songs, downloads.
 public class StartTests
 {
-    static string NewDir()
-    {
-        return Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
-    }
-
     static int FreePort()
     {
         TcpListener l = new TcpListener(IPAddress.Loopback, 0);
@@ -33,16 +28,7 @@ public class StartTests
     // A later launch (the intro done) on the home screen, the song mirrors pointed where the test says.
     static string Home(string mirrors = null)
     {
-        string dir = NewDir();
-        Host.Start(dir);
-        PlayerPrefs.SetInt("intro", 0);
-        if (mirrors != null)
-            PlayerPrefs.SetString("rc_Songs_MIDI_Path", mirrors);
-        Host.Command("quit");
-        Host.Start(dir);
-        Host.Command("seconds 2");
-        Assert.Equal("Home", Engine.sceneName);
-        return dir;
+        return Launch.Home(() => { if (mirrors != null) PlayerPrefs.SetString("rc_Songs_MIDI_Path", mirrors); });
     }
 
     // A plain file server on 127.0.0.1: the server-only song under every folder named in `folders`.
@@ -93,7 +79,7 @@ public class StartTests
     [Fact]
     public void FirstLaunchPlaysTheTutorialSongAndTheNextOneOpensHome()
     {
-        string dir = NewDir();
+        string dir = Launch.NewDir();
         Host.Start(dir);
         Host.Command("seconds 10");
         string show = Host.Command("show");
