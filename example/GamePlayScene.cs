@@ -147,15 +147,10 @@ public static class GamePlayScene
         return go;
     }
 
+    // The tile (GAPS F.1): Container/Square (+PS, TOP1, TOP2, TOP-FIRE, Perfect, HitShadow) and Container/Text.
     public static void RegisterPrefabs()
     {
-        Tile("Platform/PlatformNew");
-    }
-
-    // The tile (GAPS F.1): Container/Square (+PS, TOP1, TOP2, TOP-FIRE, Perfect, HitShadow) and Container/Text.
-    static void Tile(string path)
-    {
-        GameObject tile = Engine.NewPrefab(path);
+        GameObject tile = Engine.NewPrefab("Platform/PlatformNew");
         Platform platform = tile.AddComponent<Platform>();
         platform.curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, -1), new Keyframe(1, 0));
         platform.curve_moving = new AnimationCurve(new Keyframe(0, -1), new Keyframe(1, 1));
@@ -195,7 +190,7 @@ public static class GamePlayScene
         Vector3 p = ball.transCache.position;
         sb.AppendLine("perfect " + ball.perfectCount + " (best " + gc.perfectCountMax + "), diamonds +" + gc.diamond
             + ", speed x" + F(ball.timeScale) + (ball.endlessMode > 0 ? ", endless " + ball.endlessMode : "")
-            + (Time.timeScale == 0 ? ", paused" : ""));
+            + (Time.timeScale == 0 ? ", paused at " + F(gc.pauseTime) + " s" : ""));
         sb.AppendLine("ball: x " + F(p.x) + ", y " + F(p.y) + ", z " + F(p.z) + (ball.gameObject.activeSelf ? "" : ", fallen"));
         sb.AppendLine("music: " + F(SuperpoweredSDK.instance.GetPosition()) + " s" + (SuperpoweredSDK.instance.IsPlaying() ? ", playing" : "") + ", volume " + F(SuperpoweredSDK.instance.GetVolume()));
         IEnumerable<Platform> ahead = Object.FindObjectsOfType<Platform>()

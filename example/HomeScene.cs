@@ -71,9 +71,4 @@ public static class HomeScene
         ballList.purchaseBtn.SetActive(false);
         return ballList;
     }
-
-    // The Home scene's rows are built from templates in the scene; its popups are registered by Popups.
-    public static void RegisterPrefabs()
-    {
-    }
 }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -35,11 +36,8 @@ public static class Host
         Engine.RegisterScene("Init", InitScene.Build);
         Engine.RegisterScene("Home", HomeScene.Build);
         Engine.RegisterScene("GamePlay", GamePlayScene.Build);
-        InitScene.RegisterPrefabs();
-        HomeScene.RegisterPrefabs();
         Popups.Register();
         GamePlayScene.RegisterPrefabs();
-        AfterFall.RegisterPrefabs();
     }
 
     static string SrcFolder([CallerFilePath] string here = "")
@@ -135,8 +133,9 @@ public static class Host
             Engine.Frame();
     }
 
-    // What a scene button wired to Type.Method does: the method on the live component of that type
-    // (inactive ones too), or the static method, with an int, bool or string argument.
+    // What a scene button wired to Type.Method does, in a frame as a touch is: the method on the active component
+    // of that type (or the static method), with an int, bool or string argument. A method that takes no argument
+    // is given one to pick the component among several (the rows of a list): the one showing that text.
     static string Click(string target, string arg)
     {
         int dot = target.LastIndexOf('.');
@@ -144,33 +143,49 @@ public static class Host
         Type type = typeof(Configuration).Assembly.GetType(typeName);
         if (type == null)
             return "no type " + typeName + "\n";
-        int argc = arg == null ? 0 : 1;
-        MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-            .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length >= argc
-                && m.GetParameters().Skip(argc).All(p => p.IsOptional));
+        MethodInfo[] methods = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static).Where(m => m.Name == methodName).ToArray();
+        MethodInfo method = methods.FirstOrDefault(m => m.GetParameters().Length >= (arg == null ? 0 : 1) && m.GetParameters().Skip(arg == null ? 0 : 1).All(p => p.IsOptional))
+            ?? methods.FirstOrDefault(m => m.GetParameters().All(p => p.IsOptional));
         if (method == null)
             return "no method " + target + "\n";
+        ParameterInfo[] ps = method.GetParameters();
+        bool rowName = arg != null && ps.Length == 0;
         object obj = null;
         if (!method.IsStatic)
         {
-            obj = Find(type);
+            obj = UnityEngine.Object.FindObjectsOfType<Component>()
+                .FirstOrDefault(c => type.IsInstanceOfType(c) && (!rowName || Shows(c.transform, arg)));
             if (obj == null)
-                return "no live " + typeName + "\n";
+                return "no active " + typeName + (rowName ? " showing " + arg : "") + "\n";
         }
-        ParameterInfo[] ps = method.GetParameters();
         object[] args = new object[ps.Length];
         for (int i = 0; i < ps.Length; i++)
-            args[i] = i < argc ? Arg(ps[i].ParameterType, arg) : ps[i].DefaultValue;
+            args[i] = i == 0 && arg != null ? Arg(ps[i].ParameterType, arg) : ps[i].DefaultValue;
+        string result = "";
         try
         {
-            object result = method.Invoke(obj, args);
-            return method.ReturnType == typeof(void) ? "" : result + "\n";
+            object value = method.Invoke(obj, args);
+            if (method.ReturnType != typeof(void))
+                result = value + "\n";
         }
         catch (TargetInvocationException e)
         {
             Debug.LogException(e.InnerException);
-            return e.InnerException.GetType().Name + ": " + e.InnerException.Message + "\n";
+            result = e.InnerException.GetType().Name + ": " + e.InnerException.Message + "\n";
         }
+        Engine.Frame();
+        return result;
+    }
+
+    static bool Shows(Transform t, string text)
+    {
+        Text label = t.GetComponent<Text>();
+        if (label != null && label.text == text)
+            return true;
+        for (int i = 0; i < t.childCount; i++)
+            if (Shows(t.GetChild(i), text))
+                return true;
+        return false;
     }
 
     static object Arg(Type type, string arg)
@@ -184,31 +199,6 @@ public static class Host
         return arg;
     }
 
-    // Every scene object, inactive ones included, under the roots of the active ones.
-    static List<GameObject> All()
-    {
-        List<GameObject> all = new List<GameObject>();
-        HashSet<Transform> roots = new HashSet<Transform>();
-        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
-            if (roots.Add(t.root))
-                Walk(t.root, all);
-        return all;
-    }
-
-    static void Walk(Transform t, List<GameObject> all)
-    {
-        all.Add(t.gameObject);
-        for (int i = 0; i < t.childCount; i++)
-            Walk(t.GetChild(i), all);
-    }
-
-    static Component Find(Type type)
-    {
-        List<GameObject> all = All();
-        Component c = all.Where(go => go.activeInHierarchy).Select(go => go.GetComponent(type)).FirstOrDefault(x => x != null);
-        return c != null ? c : all.Select(go => go.GetComponent(type)).FirstOrDefault(x => x != null);
-    }
-
     static string PathOf(Transform t)
     {
         return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
@@ -218,28 +208,27 @@ public static class Host
     {
         StringBuilder sb = new StringBuilder();
         sb.AppendLine("scene: " + Engine.sceneName);
-        List<GameObject> all = All();
         List<string> panels = new List<string>();
-        foreach (GameObject go in all)
-            if (go.activeInHierarchy && go.transform.parent != null && go.transform.parent.parent == null
-                && (go.transform.parent.name == "Canvas" || go.transform.parent.GetComponent<SceneFader>() != null))
-                panels.Add(go.name);
+        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+            if (t.parent != null && t.parent.parent == null && (t.parent.name == "Canvas" || t.parent.GetComponent<SceneFader>() != null))
+                panels.Add(t.name);
         sb.AppendLine("panels: " + string.Join(", ", panels));
         sb.AppendLine("popups: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<PopupUI>().Select(p => p.GetType().Name)));
         sb.AppendLine("texts:");
         foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
             if (text.enabled)
-                sb.AppendLine("  " + PathOf(text.transform) + ": " + text.text.Replace("\n", " | "));
+                sb.AppendLine("  " + PathOf(text.transform) + ": " + Regex.Replace(text.text, "<[^>]*>", "").Replace("\n", " | "));
 
         if (GameController.controller != null)
             sb.AppendLine("game: " + GameController.controller.game + ", score " + GameController.controller.score
-                + ", stars " + GameController.controller.stars + (Configuration.instance.isTutorial ? ", tutorial" : ""));
+                + ", stars " + GameController.controller.stars + (Configuration.instance.isTutorial ? ", tutorial" : "")
+                + (GameController.controller.game == GameStatus.DIE && UIController.ui.gameui.activeSelf ? ", waiting for a touch" : ""));
         if (CoreData.instance != null && RemoteFilesData.instance.songList.Count > 0)
         {
             Item song = CoreData.instance.GetCurrentSong();
             sb.AppendLine("diamonds: " + CoreData.instance.GetDiamonds() + ", balls open: 0" + PlayerPrefs.GetString("balls").Replace(",,", ",").TrimEnd(',')
                 + ", ball " + CoreData.GetSelectedBall());
-            sb.AppendLine("song: " + song.name + " (" + song.path + ", " + CoreData.GetSongType(song.path, song.type) + "), music "
+            sb.AppendLine("song: " + song.name + " (" + song.path + ", " + CoreData.GetSongType(song.path, song.type) + ", " + song.bmp.ToString(CultureInfo.InvariantCulture) + " BPM), music "
                 + SuperpoweredSDK.instance.musicLength.ToString("0.0", CultureInfo.InvariantCulture) + " s, notes " + RemoteFilesData.instance.noteDatas.Count);
         }
         if (SceneFader.instance != null)

@@ -28,7 +28,7 @@ public static class InitScene
             coreData.ballGradient[i] = new Gradient();
             coreData.ballGradient[i].colorKeys = new[] { new GradientColorKey(color, 0), new GradientColorKey(color, 1) };
         }
-        coreData.achievementList = AfterFall.Achievements();
+        coreData.achievementList = Achievements();
 
         Make.Root("SuperpoweredSDK", roots).AddComponent<SuperpoweredSDK>();
 
@@ -62,12 +62,14 @@ public static class InitScene
             root.SetActive(true);
     }
 
-    public static void RegisterPrefabs()
+    // CoreData.achievementList: one entry per AchievementType, and the new challenge (songs unlocked up to
+    // RemoteCfg Unlock_NewChallenge) that opens the fake-tile grids.
+    static List<AchievementObj> Achievements()
     {
-        GameObject popup = Engine.NewPrefab("Popups/MessagePopup");
-        Make.Image("Background", popup.transform);
-        MessagePopup message = popup.AddComponent<MessagePopup>();
-        message.text = Make.Text("Text", popup.transform);
-        Make.Text("Text", Make.Button("OK", popup.transform).transform, "OK");
+        List<AchievementObj> list = new List<AchievementObj>();
+        foreach (AchievementType type in System.Enum.GetValues(typeof(AchievementType)))
+            list.Add(new AchievementObj { type = type });
+        list.Add(new AchievementObj { type = AchievementType.UNLOCK_SONG_5, newChallenge = true });
+        return list;
     }
 }

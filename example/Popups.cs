@@ -1,12 +1,20 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-// The popup prefabs Util.ShowPopUp opens by name ("Popups/<name>"), blank art; MessagePopup is InitScene's and
-// the after-fall ones are AfterFall's.
+// The popup prefabs Util.ShowPopUp opens by name ("Popups/<name>"), blank art.
 public static class Popups
 {
     public static void Register()
     {
+        MessagePopup message = Popup<MessagePopup>("MessagePopup");
+        message.text = Make.Text("Text", message.transform);
+        Make.Text("Text", Make.Button("OK", message.transform).transform, "OK");
+        NeedDiamonds need = Popup<NeedDiamonds>("NeedDiamonds");
+        need.priceText = Make.Text("Price", need.transform);
+        BoardManager board = Popup<BoardManager>("LeaderBoard");
+        board.bestScoreText = Make.Text("BestScore", board.transform);
+        Popup<PopupUI>("X2Diamond");
+        Popup<PopupUI>("LuckySpin");
         DailyGift();
         FileSelector();
         DevInfo();

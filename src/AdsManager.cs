@@ -12,7 +12,6 @@ public class AdsManager : MonoBehaviour
 
     bool hasReward;
     VIDEOREWARD reward;
-    string itemName;
 
     float nextAdsTime;
     float rewardTime = float.NegativeInfinity;
@@ -83,7 +82,6 @@ public class AdsManager : MonoBehaviour
     {
         hasReward = true;
         this.reward = reward;
-        this.itemName = itemName;
         if (isClick)
             AnalyticHelper.Rad(Click_Impression.click, reward, itemName);
         AnalyticHelper.Rad(Click_Impression.impression, reward, itemName);
@@ -96,7 +94,6 @@ public class AdsManager : MonoBehaviour
             return;
         hasReward = false;
         rewardTime = Time.unscaledTime;
-        Debug.Log("AdsManager: reward " + reward + " " + itemName);
         switch (reward)
         {
             case VIDEOREWARD.CONTINUE:

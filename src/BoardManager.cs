@@ -13,6 +13,5 @@ public class BoardManager : PopupUI
     public void SetupBoard(string boardId, int bestScore)
     {
         bestScoreText.text = bestScore.ToString();
-        AnalyticHelper.Rank_View(FIRE_EVENT.Rank_View, boardId);
     }
 }

@@ -17,9 +17,9 @@ public static class CSVReader
             Item item = new Item(values[0], values[1],
                 float.Parse(values[2], CultureInfo.InvariantCulture),
                 float.Parse(values[3], CultureInfo.InvariantCulture),
-                int.Parse(values[4], CultureInfo.InvariantCulture),
+                int.Parse(values[4]),
                 values[5],
-                int.Parse(values[6], CultureInfo.InvariantCulture));
+                int.Parse(values[6]));
             items[item.path] = item;
         }
         return items;

@@ -124,7 +124,7 @@ public class Configuration : MonoBehaviour {
             SetIntroOff();
             ScheduleNotification();
             CoreData.instance.SetDiamonds(RemoteCfg.GetInt(RemoteCfg.Key.Diamond_Init));
-            CoreData.SetOpenBall(RemoteCfg.GetInt(RemoteCfg.Key.Default_BallID), -1, false);
+            CoreData.SetOpenBall(RemoteCfg.GetInt(RemoteCfg.Key.Default_BallID), -1);
         }
 
         AnalyticHelper.instance.GameLoaded(isFirstGame);

@@ -23,7 +23,6 @@ public class CoreUser : MonoBehaviour
     public void AuthStateChanged()
     {
         user = null;
-        loadedFriend = false;
     }
 
     public void ReportScore(int score, string songPath)

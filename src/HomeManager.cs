@@ -38,17 +38,9 @@ public class HomeManager : MonoBehaviour
 
     public void ShowBallList()
     {
-        ShowPanel(ballList.gameObject);
-    }
-
-    public void ShowSettings()
-    {
-        ShowPanel(settingList.gameObject);
-    }
-
-    public void ShowAchievements()
-    {
-        ShowPanel(achievements.gameObject);
+        SoundManager.instance.PlayGameButton();
+        home.SetActive(false);
+        ballList.gameObject.SetActive(true);
     }
 
     public void ShowDevInfo()
@@ -56,12 +48,5 @@ public class HomeManager : MonoBehaviour
         SoundManager.instance.PlayGameButton();
         home.SetActive(false);
         Util.ShowPopUp("DevInfo");
-    }
-
-    void ShowPanel(GameObject panel)
-    {
-        SoundManager.instance.PlayGameButton();
-        home.SetActive(false);
-        panel.SetActive(true);
     }
 }

@@ -5,5 +5,4 @@ public enum Income_Type
     COLLECT_STARS,
     DAILY_GIFT,
     VIDEO_X2,
-    IAP,
 }

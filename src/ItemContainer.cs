@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using Facebook.MiniJSON;
 
 public static class ItemContainer
@@ -19,12 +18,12 @@ public static class ItemContainer
             Dictionary<string, object> data = (Dictionary<string, object>)song.Value;
             Item item = new Item(song.Key,
                 (string)Get(data, "name", song.Key),
-                Convert.ToSingle(Get(data, "bmp", 120), CultureInfo.InvariantCulture),
-                Convert.ToSingle(Get(data, "startTime", 0), CultureInfo.InvariantCulture),
-                Convert.ToInt32(Get(data, "diamonds", 0), CultureInfo.InvariantCulture),
+                Convert.ToSingle(Get(data, "bmp", 120)),
+                Convert.ToSingle(Get(data, "startTime", 0)),
+                Convert.ToInt32(Get(data, "diamonds", 0)),
                 (string)Get(data, "type", SONGTYPE.OPEN.ToString()),
-                Convert.ToInt32(Get(data, "version", 0), CultureInfo.InvariantCulture));
-            item.theme = Convert.ToInt32(Get(data, "theme", -1), CultureInfo.InvariantCulture);
+                Convert.ToInt32(Get(data, "version", 0)));
+            item.theme = Convert.ToInt32(Get(data, "theme", -1));
             item.fullPath = (string)Get(data, "fullPath", null);
             items[item.path] = item;
         }

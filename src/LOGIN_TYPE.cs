@@ -1,4 +1,3 @@
 public enum LOGIN_TYPE
 {
-    FACEBOOK,
 }

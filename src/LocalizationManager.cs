@@ -26,19 +26,18 @@ public class LocalizationManager : MonoBehaviour
     public bool GetDictionary(string csv)
     {
         string[] lines = csv.Replace("\r", "").Split('\n');
-        List<string> header = SplitLine(lines[0]);
-        string language = Configuration.GetLanguageID();
-        int column = header.IndexOf(string.IsNullOrEmpty(language) ? defaultLanguage : language);
+        string[] header = lines[0].Split(',');
+        int column = System.Array.IndexOf(header, Configuration.GetLanguageID());
         if (column < 0)
-            column = header.IndexOf(defaultLanguage);
+            column = System.Array.IndexOf(header, defaultLanguage);
         if (column < 1)
             return false;
 
         Dictionary<string, string> dictionary = new Dictionary<string, string>();
         for (int i = 1; i < lines.Length; i++)
         {
-            List<string> values = SplitLine(lines[i]);
-            if (values.Count > column && values[0] != string.Empty)
+            string[] values = lines[i].Split(',');
+            if (values.Length > column)
                 dictionary[values[0]] = values[column];
         }
         if (dictionary.Count == 0)
@@ -46,41 +45,6 @@ public class LocalizationManager : MonoBehaviour
 
         localizedText = dictionary;
         return true;
-    }
-
-    // Fields are separated by commas; a field in quotes may hold commas and doubled quotes.
-    List<string> SplitLine(string line)
-    {
-        List<string> values = new List<string>();
-        string value = string.Empty;
-        bool quoted = false;
-        for (int i = 0; i < line.Length; i++)
-        {
-            char c = line[i];
-            if (quoted)
-            {
-                if (c == '"' && i + 1 < line.Length && line[i + 1] == '"')
-                {
-                    value += c;
-                    i++;
-                }
-                else if (c == '"')
-                    quoted = false;
-                else
-                    value += c;
-            }
-            else if (c == '"')
-                quoted = true;
-            else if (c == ',')
-            {
-                values.Add(value);
-                value = string.Empty;
-            }
-            else
-                value += c;
-        }
-        values.Add(value);
-        return values;
     }
 
     public string GetLocalizedValue(string key)

@@ -7,7 +7,6 @@ public class NeedDiamonds : PopupUI
 
     public int price;
     public VIDEOREWARD reward;
-    public string itemName;
 
     void Awake()
     {
@@ -17,13 +16,6 @@ public class NeedDiamonds : PopupUI
     void Start()
     {
         priceText.text = price.ToString();
-    }
-
-    public void Video_Click()
-    {
-        SoundManager.instance.PlayGameButton();
-        AdsManager.instance.ShowRewardAds(reward, itemName, null, true);
-        base.Close();
     }
 
     // The continue screen waits for the popup (its countdown is stopped): hand back to it.

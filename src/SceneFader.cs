@@ -53,7 +53,7 @@ public class SceneFader : MonoBehaviour
         {
             Configuration.instance.isTutorial = true;
             Configuration.instance.GameLoaded(true);
-            Util.GoToGamePlay(CoreData.instance.GetCurrentSong().path);
+            Util.GoToGamePlay();
         }
         else
         {
@@ -73,7 +73,7 @@ public class SceneFader : MonoBehaviour
     {
         if (isAnimated)
             return;
-        loading = StartCoroutine(LoadScene("Home"));
+        StartCoroutine(LoadScene("Home"));
     }
 
     IEnumerator LoadSong()
@@ -87,6 +87,8 @@ public class SceneFader : MonoBehaviour
         if (!isLocal)
         {
             // IsNewData starts the copy of a bundled song, or says the song must be downloaded
+            // (in the content tool always, and it leaves the last song's status as it was)
+            data.currentFileStatus = FILE_DATA_STATUS.NONE;
             if (data.IsNewData(song.path))
             {
                 loadingBar.SetActive(true);
@@ -99,32 +101,27 @@ public class SceneFader : MonoBehaviour
                 loadingText.text = Mathf.RoundToInt(progress * 100) + "%";
                 yield return null;
             }
-        }
+            loadingBar.SetActive(false);
 
-        if (data.currentFileStatus != FILE_DATA_STATUS.ERROR)
-        {
-            // a song's MIDI follows its mp3 a frame later: the wait for the music covers it
-            SuperpoweredSDK.instance.LoadMusic(path);
-            float waited = 0;
-            do
+            if (data.currentFileStatus == FILE_DATA_STATUS.ERROR)
             {
-                yield return null;
-                waited += Time.unscaledDeltaTime;
+                string error = data.GetError();
+                SetError(error != null ? LocalizationManager.instance.GetLocalizedValue("DOWNLOAD_FAILED") + " " + error
+                    : LocalizationManager.instance.GetLocalizedValue("CANT_LOAD_SONG"));
+                isAnimated = false;
+                yield break;
             }
-            while (!SuperpoweredSDK.instance.IsReady() && waited < loadTimeout);
         }
-        loadingBar.SetActive(false);
 
-        if (data.currentFileStatus == FILE_DATA_STATUS.ERROR)
+        // a song's MIDI follows its mp3 a frame later: the wait for the music covers it
+        SuperpoweredSDK.instance.LoadMusic(path);
+        float waited = 0;
+        do
         {
-            string error = data.GetError();
-            SetError(error != null ? LocalizationManager.instance.GetLocalizedValue("DOWNLOAD_FAILED") + " " + error
-                : LocalizationManager.instance.GetLocalizedValue("CANT_LOAD_SONG"));
-            isAnimated = false;
-            loading = null;
-            yield break;
+            yield return null;
+            waited += Time.unscaledDeltaTime;
         }
-
+        while (!SuperpoweredSDK.instance.IsReady() && waited < loadTimeout);
         SuperpoweredSDK.instance.UpdateMusicLength();
         data.LoadCurrentNoteData();
         float wait = 0;
@@ -145,7 +142,6 @@ public class SceneFader : MonoBehaviour
         yield return null;
         yield return Fade(1, 0);
         isAnimated = false;
-        loading = null;
     }
 
     IEnumerator Fade(float from, float to)
@@ -162,9 +158,7 @@ public class SceneFader : MonoBehaviour
 
     public void AbortDownload()
     {
-        if (loading != null)
-            StopCoroutine(loading);
-        loading = null;
+        StopCoroutine(loading);
         RemoteFilesData.instance.StopAllCoroutines();
         loadingBar.SetActive(false);
         isAnimated = false;

@@ -18,7 +18,7 @@ public class Shop : PopupUI
         }
         else
         {
-            TopBar.instance.UpdateDiamond(packDiamonds[package - 2], Income_Type.IAP);
+            TopBar.instance.UpdateDiamond(packDiamonds[package - 2]);
         }
     }
 }

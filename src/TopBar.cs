@@ -38,6 +38,5 @@ public class TopBar : MonoBehaviour
         {
             AnalyticHelper.Currency_Income(type, change);
         }
-        diamondText.text = CoreData.instance.GetDiamonds().ToString();
     }
 }

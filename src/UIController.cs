@@ -22,9 +22,6 @@ public class UIController : MonoBehaviour, GameSubscriber
 
     public void gamePrepare()
     {
-        gameover.SetActive(false);
-        continueui.SetActive(false);
-        pauseui.gameObject.SetActive(false);
         songName.text = Spawner.s.song.name;
         songName.gameObject.SetActive(true);
     }

@@ -1,13 +1,8 @@
-using System.Collections.Generic;
-
+// Sign-in is off in this build: no leaderboard is loaded, so no rank (0).
 public class UserInfo
 {
-    public Dictionary<string, long> ranks = new Dictionary<string, long>();
-
     public long GetMyRank(string boardId)
     {
-        long rank;
-        ranks.TryGetValue(boardId, out rank);
-        return rank;
+        return 0;
     }
 }

@@ -128,6 +128,5 @@ public static class Util
         NeedDiamonds popup = ShowPopUp("NeedDiamonds").GetComponent<NeedDiamonds>();
         popup.price = price;
         popup.reward = reward;
-        popup.itemName = itemName;
     }
 }

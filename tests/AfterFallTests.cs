@@ -117,7 +117,6 @@ public class AfterFallTests
         RemoteCfg.instance.RemoteDict[RemoteCfg.Key.Ad_MaxGamesBetweenFS] = 1;
         Fall(12, 0, 12);
         Host.Command("click ContinueUI.ButtonVideo_Click");
-        Host.Command("frames 1");       // the video is watched, the activity answers
         Assert.False(UIController.ui.continueui.activeSelf);
         Assert.Equal(1, GameController.controller.replayCount);
         Assert.Equal(30, CoreData.instance.GetDiamonds());
@@ -130,7 +129,6 @@ public class AfterFallTests
         Host.Command("seconds 5");
         Assert.Equal(42, CoreData.instance.GetDiamonds());
         Host.Command("click GameCompletedUI.X2Diamond_Click");
-        Host.Command("frames 1");
         Assert.Equal(54, CoreData.instance.GetDiamonds());
         Assert.Equal(24, GameController.controller.diamond);
 
@@ -157,7 +155,6 @@ public class AfterFallTests
         Host.Command("seconds 5");
         Assert.Contains("UnlockSong/Name: Nightfall", Host.Command("show"));
         Host.Command("click GameCompletedUI.NextSong_Click");
-        Host.Command("frames 1");
         Assert.Equal(SONGTYPE.OPEN, CoreData.GetSongType("Nightfall.mp3", "VIDEO"));
         Assert.Equal("Nightfall.mp3", PlayerPrefs.GetString("current_song"));
         Assert.Equal(50, CoreData.instance.GetDiamonds());
@@ -206,7 +203,6 @@ public class AfterFallTests
         Round(0);
         Fall(12);
         Host.Command("click ContinueUI.ButtonDiamond_Click");
-        Host.Command("frames 1");
         Assert.Contains("NeedDiamonds(Clone)/Price: 50", Host.Command("show"));
         Host.Command("seconds 5");      // the countdown waits
         Assert.True(NeedDiamonds.instance != null);

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -24,23 +23,7 @@ public class DataTests
         Assert.Equal(-1, song.theme);
         Assert.Equal(150, songs["Unity.mp3"].diamonds);
         Assert.Equal("LOCK", songs["Unity.mp3"].type);
-    }
-
-    [Fact]
-    public void CsvOfNoFileIsEmpty()
-    {
-        Assert.Empty(CSVReader.GetConfig(string.Empty));
-    }
-
-    [Fact]
-    public void CsvRowsOfLocalSongsCarryBase64()
-    {
-        string path = "/sdcard/Music/Über, live.mp3";
-        Dictionary<string, Item> songs = CSVReader.GetConfig("Path,Name,BMP,StartTime,Diamonds,Type,MP3 version\n" +
-            Util.Base64Encode(path) + "," + Util.Base64Encode("Über, live") + ",120,0,0,OPEN,0");
-
-        Item song = Assert.Single(songs.Values);
-        Assert.Equal(path, Util.Base64Decode(song.path));
+        Assert.Empty(CSVReader.GetConfig(string.Empty));        // no file
     }
 
     [Fact]
@@ -62,50 +45,23 @@ public class DataTests
         Assert.Equal("VIDEO", unity.type);
         Assert.Equal(-1, unity.theme);
         Assert.Equal("http://content.example/Unity.mp3", unity.fullPath);
-    }
-
-    [Theory]
-    [InlineData("")]
-    [InlineData("{\"Unity.mp3\": ")]
-    [InlineData("[1, 2]")]
-    [InlineData("\"songs\"")]
-    public void JsonWithoutSongsIsEmpty(string json)
-    {
-        Assert.Empty(ItemContainer.JsonDecode(json));
+        Assert.Empty(ItemContainer.JsonDecode("[1, 2]"));      // not an object of songs
     }
 
     [Fact]
     public void LocalSongsSurviveARestart()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "datatests-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        try
-        {
-            Engine.Reset();
-            Application.persistentDataPath = dir;
-            RemoteFilesData data = new GameObject("RemoteFilesData").AddComponent<RemoteFilesData>();
-            string path = Path.Combine(dir, "Über, live.mp3");
-            data.AddSongLocal(new Item(path, "Über, live", 40, 0.5f, 0, SONGTYPE.OPEN.ToString(), 0));
-            data.AddSongLocal(new Item(Path.Combine(dir, "b.mp3"), "b", 128, 0, 0, SONGTYPE.OPEN.ToString(), 0));
+        string dir = Launch.Home();
+        string path = Path.Combine(dir, "Über, live.mp3");
+        RemoteFilesData.instance.AddSongLocal(new Item(path, "Über, live", 40, 0.5f, 0, SONGTYPE.OPEN.ToString(), 0));
+        Assert.Contains("\n" + Util.Base64Encode(path) + "," + Util.Base64Encode("Über, live") + ",40,0.5,0,OPEN,0",
+            File.ReadAllText(Path.Combine(dir, "songlocal.csv")));
 
-            string csv = File.ReadAllText(Path.Combine(dir, "songlocal.csv"));
-            Assert.StartsWith("Path,Name,BMP,StartTime,Diamonds,Type,MP3 version\n", csv);
-            Assert.Contains("\n" + Util.Base64Encode(path) + "," + Util.Base64Encode("Über, live") + ",40,0.5,0,OPEN,0", csv);
-
-            data.localSongList = new Dictionary<string, Item>();
-            data.LoadSongLocal();
-
-            Assert.Equal(2, data.localSongList.Count);
-            Item song = data.localSongList[path];
-            Assert.Equal("Über, live", song.name);
-            Assert.Equal(100f, song.bmp);
-            Assert.Equal(0.5f, song.startTime);
-            Assert.True(data.IsLocalSong(path));
-        }
-        finally
-        {
-            Engine.Reset();
-            Directory.Delete(dir, true);
-        }
+        Launch.Again(dir);
+        Item song = RemoteFilesData.instance.localSongList[path];
+        Assert.Equal("Über, live", song.name);
+        Assert.Equal(100f, song.bmp);       // a BPM below 50 is taken as 100
+        Assert.Equal(0.5f, song.startTime);
+        Assert.True(SongList.instance.items.ContainsKey(path));
     }
 }

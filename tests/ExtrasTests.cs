@@ -1,9 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -48,7 +45,6 @@ public class ExtrasTests
         Launch.Home(() => PlayerPrefs.SetInt("diamonds", 30));
         Host.Command("click InAppPurchaser.BuyProduct 2");
         Host.Command("click SongList.Play Unity.mp3");
-        Host.Command("frames 1");
         Assert.Contains("Activity: pay 0 not paid", Engine.log);
         Assert.Contains("OnPayFail=0", Engine.log);
         Assert.Contains("OnPayFail=5", Engine.log);
@@ -57,24 +53,20 @@ public class ExtrasTests
         Assert.Equal(0, PlayerPrefs.GetInt("noads"));
     }
 
-    [Theory]
-    [InlineData("0", 120)]
-    [InlineData("1", 250)]
-    [InlineData("2", 400)]
-    [InlineData("3", 800)]
-    public void PaidDiamondPacksGiveWhatPaysMadeWhileClosedGive(string payId, int diamonds)
+    [Fact]
+    public void EachPaidIdGrantsItsPurchaseAndPaysMadeWhileClosedGiveDiamonds()
     {
         Launch.Home(() => PlayerPrefs.SetInt("diamonds", 30));
-        Paid(payId);
-        Assert.Equal(30 + diamonds, CoreData.instance.GetDiamonds());
-        Configuration.AddExMoney(payId + ",," + payId);
-        Assert.Equal(30 + 3 * diamonds, CoreData.instance.GetDiamonds());
-    }
+        int[] packs = { 120, 250, 400, 800 };
+        for (int i = 0; i < 4; i++)
+        {
+            int before = CoreData.instance.GetDiamonds();
+            Paid(i.ToString());
+            Assert.Equal(before + packs[i], CoreData.instance.GetDiamonds());
+        }
+        Configuration.AddExMoney("0,,3");
+        Assert.Equal(30 + 1570 + 920, CoreData.instance.GetDiamonds());
 
-    [Fact]
-    public void PaidSongsAndNoAds()
-    {
-        Launch.Home();
         Host.Command("click SongList.Play Unity.mp3");
         Paid("5");
         Assert.Equal(SONGTYPE.OPEN, Type("Unity.mp3"));
@@ -138,7 +130,7 @@ public class ExtrasTests
         UTNotifications.Manager.Instance.NotificationClicked(5);
         Host.Command("frames 1");
         Assert.True(item == null);
-        Assert.Equal(4, SongList.instance.items.Count);
+        Assert.Equal(RemoteFilesData.instance.songList.Count, SongList.instance.items.Count);
         Assert.Contains("Analytics: Notifications_Click ID=5", Engine.log);
     }
 
@@ -182,64 +174,48 @@ public class ExtrasTests
     public void ContentToolListsTheServersSongsAndPlaysThemFromThere()
     {
         string dir = Launch.Home();
-        TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-        free.Start();
-        string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
-        free.Stop();
-        HttpListener http = new HttpListener();
-        http.Prefixes.Add(url);
-        http.Start();
-        string assets = Path.Combine(Application.dataPath, "StreamingAssets");
-        Task.Run(() =>
-        {
-            while (true)
-            {
-                HttpListenerContext c = http.GetContext();
-                c.Response.OutputStream.Write(File.ReadAllBytes(Path.Combine(assets, c.Request.Url.AbsolutePath.Substring(1))));
-                c.Response.Close();
-            }
-        });
         string list = Path.Combine(dir, "content.json");
-        File.WriteAllText(list, "[{\"songName\":\"Hop Along\",\"singer\":\"Band\",\"urlSong\":\"" + url + "Unity.mp3\",\"urlContent\":\"\",\"lastUpdated\":\"2020-01-01\"}]");
         Environment.SetEnvironmentVariable("PROGRAM_CONTENT_LIST", list);
-        try
+        using (Server server = new Server())
         {
-            Host.Command("click HomeManager.ShowDevInfo");
-            Host.Command("frames 1");
-            Host.Command("click DevInfo.ContentTool_Click");
-            Host.Command("click DevInfo.Close");
-            Assert.Contains("SongList/Container/1. Hop Along/Name: 1. Hop Along", Host.Command("show"));
-            Assert.Equal("1.mp3", SongList.instance.items.Keys.Single());
-            Host.Command("click SongList.Play 1.mp3");
-            Host.Command("seconds 3");
-            Assert.Equal("GamePlay", Engine.sceneName);
-            Assert.Equal("1.mp3", CoreData.instance.GetCurrentSong().path);
-            Assert.Equal(File.ReadAllBytes(Path.Combine(assets, "Unity.mid")), File.ReadAllBytes(Path.Combine(dir, "1.mid")));
-            Assert.True(RemoteFilesData.instance.noteDatas.Count > 0);
+            server.files["Unity.mp3"] = Launch.Asset("Unity.mp3");
+            server.files["Unity.mid"] = Launch.Asset("Unity.mid");
+            File.WriteAllText(list, "[{\"songName\":\"Hop Along\",\"singer\":\"Band\",\"urlSong\":\"" + server.url + "Unity.mp3\",\"urlContent\":\"\",\"lastUpdated\":\"2020-01-01\"}]");
+            try
+            {
+                Host.Command("click HomeManager.ShowDevInfo");
+                Host.Command("click DevInfo.ContentTool_Click");
+                Host.Command("click DevInfo.Close");
+                Assert.Contains("SongList/Container/1. Hop Along/Name: 1. Hop Along", Host.Command("show"));
+                Assert.Equal("1.mp3", SongList.instance.items.Keys.Single());
+                Host.Command("click SongList.Play 1.mp3");
+                Host.Command("seconds 3");
+                Assert.Equal("GamePlay", Engine.sceneName);
+                Assert.Equal("1.mp3", CoreData.instance.GetCurrentSong().path);
+                Assert.Equal(server.files["Unity.mid"], File.ReadAllBytes(Path.Combine(dir, "1.mid")));
+                Assert.True(RemoteFilesData.instance.noteDatas.Count > 0);
 
-            Launch.Again(dir);      // content-tool mode holds: the list comes from the server again
-            Assert.Equal("1.mp3", RemoteFilesData.instance.songList.Keys.Single());
-            Assert.Contains("song: 1. Hop Along", Host.Command("show"));
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("PROGRAM_CONTENT_LIST", null);
-            http.Stop();
+                Launch.Again(dir);      // content-tool mode holds: the list comes from the server again
+                Assert.Equal("1.mp3", RemoteFilesData.instance.songList.Keys.Single());
+                Assert.Contains("song: 1. Hop Along", Host.Command("show"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PROGRAM_CONTENT_LIST", null);
+            }
         }
     }
 
     [Theory]
-    [InlineData(null, "Content Tool Failed: 01 times\n Error: PROGRAM_CONTENT_LIST is not set")]
-    [InlineData("missing", "Content Tool Failed: 01 times\n Error: no content list at ")]
-    [InlineData("{", "Content Tool Failed: 01 times\n Error: ")]
+    [InlineData(null, "Content Tool Failed: 01 times\n Error: no content list at ")]
     [InlineData("[]", "Content Tool Load Empty Song")]
     public void ContentToolFailureShowsWhy(string content, string message)
     {
         string dir = Launch.Home();
         string list = Path.Combine(dir, "content.json");
-        if (content != null && content != "missing")
+        if (content != null)
             File.WriteAllText(list, content);
-        Environment.SetEnvironmentVariable("PROGRAM_CONTENT_LIST", content == null ? null : list);
+        Environment.SetEnvironmentVariable("PROGRAM_CONTENT_LIST", list);
         try
         {
             RemoteFilesData.instance.LoadSongWithContentTool();

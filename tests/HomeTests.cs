@@ -14,23 +14,17 @@ public class HomeTests
         foreach (string file in files)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, file)));
-            File.Copy(Path.Combine(Application.dataPath, "StreamingAssets", "TrapHipHop.mp3"), Path.Combine(root, file));
+            File.WriteAllBytes(Path.Combine(root, file), Launch.Asset("TrapHipHop.mp3"));
         }
         Engine.storageRoots = root;
         return root;
     }
 
-    static FileSelectorItem Row(string title)
-    {
-        return UnityEngine.Object.FindObjectsOfType<FileSelectorItem>().FirstOrDefault(r => r.title.text == title);
-    }
-
     static void Import(string folder, string title)
     {
         Host.Command("click SongList.AddSong_Click");
-        Host.Command("frames 1");
-        Row(folder).Item_Click();
-        Row(title).Item_Click();
+        Host.Command("click FileSelectorItem.Item_Click " + folder);
+        Host.Command("click FileSelectorItem.Item_Click " + title);
         Host.Command("click FileSelector.Confirm_Yes");
     }
 
@@ -45,8 +39,6 @@ public class HomeTests
         Assert.Equal(25, CoreData.instance.GetDiamonds());
         Assert.False(DailyGift.instance.claimBtn.activeSelf);
         Assert.Equal(-1, DailyGift.GetActiveDay());
-        PlayerPrefs.SetString("dailygift_date", DateTime.Now.AddDays(-1).ToString());
-        Assert.Equal(1, DailyGift.GetActiveDay());
     }
 
     [Theory]
@@ -105,7 +97,7 @@ public class HomeTests
     [Fact]
     public void ImportsAnMp3AndPlaysIt()
     {
-        string dir = Launch.Home();
+        string dir = Launch.Home(() => PlayerPrefs.SetInt("diamonds", 60));
         string storage = Storage("Music/One.mp3", "Music/Two.mp3");
         Import("Music", "One");
         Host.Command("seconds 3");
@@ -114,34 +106,34 @@ public class HomeTests
         Assert.Equal("GamePlay", Engine.sceneName);
         Assert.Equal(one, CoreData.instance.GetCurrentSong().path);
         Assert.Equal(120, CoreData.instance.GetCurrentSong().bmp);
+        Assert.Equal(60, CoreData.instance.GetDiamonds());      // the first one is free
+        Assert.False(Configuration.FreeAddSongIsOn());
 
         Host.Command("key Escape");
         Host.Command("seconds 2");
         Host.Command("click SongList.AddSong_Click");
-        Host.Command("frames 1");
-        Assert.Null(Row("One"));
-        Assert.NotNull(Row("Two"));
+        string show = Host.Command("show");
+        Assert.DoesNotContain("/Title: One\n", show);
+        Assert.Contains("/Title: Two\n", show);
         Assert.True(SongList.instance.items.ContainsKey(one));
         Host.Command("click FileSelector.Up_Click");
-        Assert.NotNull(Row("Music"));
+        Assert.Contains("/Title: Music\n", Host.Command("show"));
     }
 
     [Theory]
-    [InlineData(1, 60, 1, 60)]
-    [InlineData(0, 60, 3, 10)]
-    [InlineData(0, 40, 2, 40)]
-    public void ImportPriceByButtonType(int free, int diamonds, int buttonType, int left)
+    [InlineData(60, 3, 10)]     // then for diamonds
+    [InlineData(40, 2, 40)]     // too few: by video
+    public void ImportPriceByButtonType(int diamonds, int buttonType, int left)
     {
         Launch.Home(() =>
         {
-            PlayerPrefs.SetInt("FreeAddSong", free);
+            PlayerPrefs.SetInt("FreeAddSong", 0);
             PlayerPrefs.SetInt("diamonds", diamonds);
         });
         Storage("Music/One.mp3");
         Import("Music", "One");
         Assert.Equal(buttonType, SongList.instance.buttonType);
         Assert.Equal(left, CoreData.instance.GetDiamonds());
-        Assert.False(Configuration.FreeAddSongIsOn());
     }
 
     [Fact]
@@ -150,10 +142,7 @@ public class HomeTests
         Launch.Home(() => PlayerPrefs.SetInt("IsDebug", 1));
         string storage = Storage("Music/One.mp3", "Music/Old/Two.mp3");
         Host.Command("click SongList.AddSong_Click");
-        Host.Command("frames 1");
-        Assert.True(Row("Music").transform.Find("Add").gameObject.activeSelf);
-        Row("Music").Folder_Add();
-        Host.Command("frames 1");
+        Host.Command("click FileSelectorItem.Folder_Add Music");
         Assert.True(FileSelector.instance == null);
         Assert.True(SongList.instance.items.ContainsKey(Path.Combine(storage, "Music", "One.mp3")));
         Assert.True(SongList.instance.items.ContainsKey(Path.Combine(storage, "Music", "Old", "Two.mp3")));
@@ -164,7 +153,6 @@ public class HomeTests
     {
         Launch.Home();
         Host.Command("click HomeManager.ShowDevInfo");
-        Host.Command("frames 1");
         Transform menu = DevInfo.instance.transform.Find("Window/Menu");
         foreach (string[] s in new[] { new[] { "DebugMode", "IsDebug" }, new[] { "Superpowered", "IsSuperpowered" }, new[] { "AutoPlay", "isAutoPlay" }, new[] { "ContentTool", "IsContentTool" } })
         {

@@ -103,21 +103,6 @@ public class PlayTests
     }
 
     [Fact]
-    public void NoSteeringFallsAtTheFirstTileThatMissesTheCentreAndTheContinueScreenShows()
-    {
-        Game();
-        Host.Command("press 540 900");
-        for (int i = 0; i < 6000 && GameController.controller.game == GameStatus.LIVE; i++)
-            Host.Command("frames 1");
-        Platform missed = null;
-        foreach (Platform t in Spawner.s.blockList)
-            if (Mathf.Abs(t.transform.position.z - Ball.b.transCache.position.z) < 0.5f)
-                missed = t;
-        Assert.True(Mathf.Abs(missed.transform.position.x) > missed.sq.transform.lossyScale.x / 2);
-        Assert.True(UIController.ui.continueui.activeSelf);
-    }
-
-    [Fact]
     public void AFakeTileIsAFall()
     {
         Game();

@@ -2,24 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
 // Start the game and get a song ready: the Init scene, the loader, the bundled songs, downloads.
 public class StartTests
 {
-    static int FreePort()
-    {
-        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return port;
-    }
-
     static string Mirrors(string a, string b, string c)
     {
         return "{\"1\":\"" + a + "\",\"2\":\"" + b + "\",\"3\":\"" + c + "\"}";
@@ -31,49 +19,13 @@ public class StartTests
         return Launch.Home(() => { if (mirrors != null) PlayerPrefs.SetString("rc_Songs_MIDI_Path", mirrors); });
     }
 
-    // A plain file server on 127.0.0.1: the server-only song under every folder named in `folders`.
-    class Server : IDisposable
+    // A song server holding the server-only song under the folder given.
+    static Server Songs(string folder)
     {
-        HttpListener listener = new HttpListener();
-        public List<string> requests = new List<string>();
-        public Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
-        public string url;
-
-        public Server(params string[] folders)
-        {
-            url = "http://127.0.0.1:" + FreePort() + "/";
-            byte[] mp3 = File.ReadAllBytes(Path.Combine(Application.dataPath, "StreamingAssets", "TrapHipHop.mp3"));
-            byte[] mid = File.ReadAllBytes(Path.Combine(Application.dataPath, "StreamingAssets", "TrapHipHop.mid"));
-            foreach (string folder in folders)
-            {
-                files[folder + "Sunrise.mp3"] = mp3;
-                files[folder + "Sunrise.mid"] = mid;
-            }
-            listener.Prefixes.Add(url);
-            listener.Start();
-            Task.Run(Serve);
-        }
-
-        void Serve()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext c;
-                try { c = listener.GetContext(); } catch (Exception) { return; }
-                string path = c.Request.Url.AbsolutePath.TrimStart('/');
-                lock (requests) requests.Add(path);
-                byte[] body;
-                c.Response.StatusCode = files.TryGetValue(path, out body) ? 200 : 404;
-                if (body != null)
-                    c.Response.OutputStream.Write(body, 0, body.Length);
-                c.Response.Close();
-            }
-        }
-
-        public void Dispose()
-        {
-            listener.Close();
-        }
+        Server server = new Server();
+        server.files[folder + "Sunrise.mp3"] = Launch.Asset("TrapHipHop.mp3");
+        server.files[folder + "Sunrise.mid"] = Launch.Asset("TrapHipHop.mid");
+        return server;
     }
 
     [Fact]
@@ -106,16 +58,17 @@ public class StartTests
     }
 
     [Fact]
-    public void ASongOnlyOnTheServerIsDownloadedThenPlayed()
+    public void ASongOnlyOnTheServerIsDownloadedFromTheMirrorsInTurnThenPlayed()
     {
-        using (Server server = new Server("songs/"))
+        using (Server server = Songs("c/"))
         {
-            string dir = Home(Mirrors(server.url + "songs/", server.url + "b/", server.url + "c/"));
+            string dir = Home(Mirrors(server.url + "a/", server.url + "b/", server.url + "c/"));
             Host.Command("click Util.GoToGamePlay Sunrise.mp3");
             Host.Command("seconds 3");
 
             Assert.Equal("GamePlay", Engine.sceneName);
-            Assert.Equal(new[] { "songs/Sunrise.mp3", "songs/Sunrise.mid" }, server.requests);
+            Assert.Equal(new[] { "a/Sunrise.mp3", "a/Sunrise.mp3", "b/Sunrise.mp3", "b/Sunrise.mp3", "c/Sunrise.mp3", "c/Sunrise.mid" },
+                server.requests);
             Assert.True(File.Exists(Path.Combine(dir, "Sunrise.mp3")) && File.Exists(Path.Combine(dir, "Sunrise.mid")));
             Assert.Contains("song: Sunrise", Host.Command("show"));
             Assert.NotEmpty(RemoteFilesData.instance.noteDatas);
@@ -125,7 +78,7 @@ public class StartTests
     [Fact]
     public void AFailingDownloadShowsTheErrorAfterTheRetriesAndStays()
     {
-        string nowhere = "http://127.0.0.1:" + FreePort() + "/";
+        string nowhere = Launch.FreeUrl();
         Home(Mirrors(nowhere, nowhere, nowhere));
         Host.Command("click Util.GoToGamePlay Sunrise.mp3");
         Host.Command("seconds 3");
@@ -139,24 +92,9 @@ public class StartTests
     }
 
     [Fact]
-    public void RetriesGoThroughTheMirrorsInOrder()
-    {
-        using (Server server = new Server("c/"))
-        {
-            Home(Mirrors(server.url + "a/", server.url + "b/", server.url + "c/"));
-            Host.Command("click Util.GoToGamePlay Sunrise.mp3");
-            Host.Command("seconds 3");
-
-            Assert.Equal(new[] { "a/Sunrise.mp3", "a/Sunrise.mp3", "b/Sunrise.mp3", "b/Sunrise.mp3", "c/Sunrise.mp3", "c/Sunrise.mid" },
-                server.requests);
-            Assert.Equal("GamePlay", Engine.sceneName);
-        }
-    }
-
-    [Fact]
     public void ASongIsDownloadedAgainOnlyWhenItsVersionRises()
     {
-        using (Server server = new Server("s/"))
+        using (Server server = Songs("s/"))
         {
             Home(Mirrors(server.url + "s/", server.url + "s/", server.url + "s/"));
             Host.Command("click Util.GoToGamePlay Sunrise.mp3");
@@ -200,7 +138,7 @@ public class StartTests
     public void NotesCloserThanAJumpAreMergedAndTheRoundGetsAStartAndAnEnd()
     {
         string dir = Home();
-        File.Copy(Path.Combine(Application.dataPath, "StreamingAssets", "TrapHipHop.mp3"), Path.Combine(dir, "Sunrise.mp3"));
+        File.WriteAllBytes(Path.Combine(dir, "Sunrise.mp3"), Launch.Asset("TrapHipHop.mp3"));
         // a chord at beat 4 and a note a quarter beat after beat 5
         File.WriteAllBytes(Path.Combine(dir, "Sunrise.mid"), Midi(4, 4, 5, 5.25, 6, 7));
         CoreData.SetSongVersion("Sunrise.mp3", 1);

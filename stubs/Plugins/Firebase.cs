@@ -1,6 +1,6 @@
 // Stands in for the Firebase Unity SDK (legacy API: Analytics, Auth, Database, InstanceId, Messaging,
-// static RemoteConfig). Firebase is never set up here: the stand-in logs what it is asked, keeps the user
-// properties, answers "not initialised" to token and fetch requests, and nobody is signed in.
+// static RemoteConfig). Firebase is never set up here: the stand-in logs what it is asked, answers
+// "not initialised" to token and fetch requests, and nobody is signed in.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -28,8 +28,6 @@ namespace Firebase.Analytics
 
     public static class FirebaseAnalytics
     {
-        public static Dictionary<string, string> userProperties = new Dictionary<string, string>();
-
         public static void LogEvent(string name, params Parameter[] parameters)
         {
             Debug.Log("FirebaseAnalytics.LogEvent " + name + " " + string.Join(", ", (object[])parameters));
@@ -37,7 +35,6 @@ namespace Firebase.Analytics
 
         public static void SetUserProperty(string name, string property)
         {
-            userProperties[name] = property;
             Debug.Log("FirebaseAnalytics.SetUserProperty " + name + "=" + property);
         }
     }
@@ -87,31 +84,16 @@ namespace Firebase.Messaging
     public sealed class FirebaseMessage
     {
         public string MessageId { get; }
-
-        public FirebaseMessage(string messageId)
-        {
-            MessageId = messageId;
-        }
     }
 
     public sealed class MessageReceivedEventArgs : EventArgs
     {
         public FirebaseMessage Message { get; }
-
-        public MessageReceivedEventArgs(FirebaseMessage message)
-        {
-            Message = message;
-        }
     }
 
     public sealed class TokenReceivedEventArgs : EventArgs
     {
         public string Token { get; }
-
-        public TokenReceivedEventArgs(string token)
-        {
-            Token = token;
-        }
     }
 
     // No messaging service: neither event is raised.
@@ -133,7 +115,6 @@ namespace Firebase.RemoteConfig
 
     public enum FetchFailureReason
     {
-        Invalid,
         Throttled,
         Error
     }
@@ -143,7 +124,7 @@ namespace Firebase.RemoteConfig
         public DateTime FetchTime { get; internal set; }
         public LastFetchStatus LastFetchStatus { get; internal set; } = LastFetchStatus.Pending;
         public FetchFailureReason LastFetchFailureReason { get; internal set; }
-        public DateTime ThrottledEndTime { get; internal set; }
+        public DateTime ThrottledEndTime { get; }
     }
 
     public struct ConfigValue

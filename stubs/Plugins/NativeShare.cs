@@ -11,7 +11,7 @@ public class NativeShare
     public string subject;
     public string text;
 
-    public NativeShare AddFile(string filePath, string mime = null)
+    public NativeShare AddFile(string filePath)
     {
         files.Add(filePath);
         return this;

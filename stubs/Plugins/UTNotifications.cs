@@ -9,7 +9,6 @@ namespace UTNotifications
     public class ScheduledNotification
     {
         public int id;
-        public string title;
         public string text;
         public int triggerInSeconds;
         public int intervalSeconds;     // 0: once
@@ -69,7 +68,7 @@ namespace UTNotifications
         public void ScheduleNotificationRepeating(int firstTriggerInSeconds, int intervalSeconds, string title, string text, int id)
         {
             scheduled.RemoveAll(n => n.id == id);
-            scheduled.Add(new ScheduledNotification { id = id, title = title, text = text, triggerInSeconds = firstTriggerInSeconds, intervalSeconds = intervalSeconds });
+            scheduled.Add(new ScheduledNotification { id = id, text = text, triggerInSeconds = firstTriggerInSeconds, intervalSeconds = intervalSeconds });
             Debug.Log("UTNotifications: notification " + id + " in " + firstTriggerInSeconds + "s every " + intervalSeconds + "s: " + title + ": " + text);
         }
 

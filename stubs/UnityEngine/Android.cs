@@ -6,6 +6,7 @@
 // (OnShowAdSuccess with its id), pay always answers unpaid (OnPayFail with the pay id), nothing was bought before.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 
@@ -187,10 +188,7 @@ namespace UnityEngine
 
             public float Seconds()
             {
-                using (FileStream stream = File.OpenRead(path))
-                {
-                    return AudioClip.Mp3Length(stream);
-                }
+                return new AudioClip(File.ReadAllBytes(path)).length;
             }
         }
 
@@ -242,7 +240,6 @@ namespace UnityEngine
             class Stream
             {
                 public int id;
-                public string name;
                 public PlayClock clock;
                 public bool autoPaused;
             }
@@ -284,7 +281,7 @@ namespace UnityEngine
                 }
                 PlayClock clock = new PlayClock { length = sound.length * (loop > 0 ? loop + 1 : 1), loop = loop < 0, speed = rate };
                 clock.Play();
-                channels[channel] = new Stream { id = nextStream++, name = sound.name, clock = clock };
+                channels[channel] = new Stream { id = nextStream++, clock = clock };
                 Debug.Log("SoundPool: play " + sound.name + " on channel " + channel + " (stream " + channels[channel].id + ", volume " + leftVolume + (loop != 0 ? ", loop " + loop : "") + ")");
                 return channels[channel].id;
             }
@@ -358,10 +355,7 @@ namespace UnityEngine
                 clock.loop = loop;
                 try
                 {
-                    using (FileStream stream = File.OpenRead(path))
-                    {
-                        clock.length = AudioClip.Mp3Length(stream);
-                    }
+                    clock.length = new AudioClip(File.ReadAllBytes(path)).length;
                 }
                 catch (Exception)
                 {
@@ -444,7 +438,7 @@ namespace UnityEngine
 
             public static string GetDeviceCountry()
             {
-                return "US";
+                return RegionInfo.CurrentRegion.TwoLetterISORegionName;
             }
 
             public static string onSuperpoweredBackground()

@@ -8,8 +8,6 @@ namespace UnityEngine
 {
     public enum AudioDataLoadState
     {
-        Unloaded,
-        Loading,
         Loaded,
         Failed
     }
@@ -17,27 +15,21 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         public float length { get; private set; }
-        public AudioDataLoadState loadState { get; private set; }
+        public AudioDataLoadState loadState => length > 0 ? AudioDataLoadState.Loaded : AudioDataLoadState.Failed;
 
+        // The mp3's length in seconds, from its frames (0 when the bytes hold none).
         internal AudioClip(byte[] mp3)
         {
             try
             {
-                length = Mp3Length(new MemoryStream(mp3));
+                using (MpegFile file = new MpegFile(new MemoryStream(mp3)))
+                {
+                    length = (float)file.Duration.TotalSeconds;
+                }
             }
             catch
             {
                 length = 0;
-            }
-            loadState = length > 0 ? AudioDataLoadState.Loaded : AudioDataLoadState.Failed;
-        }
-
-        // The mp3's length in seconds, from its frames (0 when the stream holds none).
-        internal static float Mp3Length(Stream stream)
-        {
-            using (MpegFile file = new MpegFile(stream))
-            {
-                return (float)file.Duration.TotalSeconds;
             }
         }
     }
@@ -46,10 +38,10 @@ namespace UnityEngine
     internal class PlayClock
     {
         public float length;
-        public float speed = 1;
         public bool loop;
         float pos;
         float last;
+        float rate = 1;
         bool on;
 
         void Advance()
@@ -57,7 +49,7 @@ namespace UnityEngine
             float now = Time.unscaledTime;
             if (on && now > last)
             {
-                pos += (now - last) * speed;
+                pos += (now - last) * rate;
                 if (pos >= length)
                 {
                     if (loop && length > 0)
@@ -78,6 +70,13 @@ namespace UnityEngine
         {
             get { Advance(); return pos; }
             set { Advance(); pos = System.Math.Clamp(value, 0, length); }
+        }
+
+        // the time played so far counts at the old speed
+        public float speed
+        {
+            get { return rate; }
+            set { Advance(); rate = value; }
         }
 
         public bool playing

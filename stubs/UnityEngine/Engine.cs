@@ -57,7 +57,7 @@ namespace UnityEngine
                 return;
             }
             foreach (var go in objects.ToArray())
-                if (!go.destroyed && go.transform.parent == null && !go.keep && !go.asset) go.Kill(true);
+                if (!go.destroyed && go.transform.parent == null && !go.keep && !go.asset) go.Kill();
             sceneName = name;
             build();
         }
@@ -69,8 +69,8 @@ namespace UnityEngine
             return go;
         }
 
-        public static void Press(float x, float y) => input.Add(() => { Input.mousePosition = new Vector3(x, y); Input.held = Input.down = true; });
-        public static void Move(float x, float y) => input.Add(() => Input.mousePosition = new Vector3(x, y));
+        public static void Press(float x, float y) => input.Add(() => { Input.mousePosition = new Vector3(x, y, 0); Input.held = Input.down = true; });
+        public static void Move(float x, float y) => input.Add(() => Input.mousePosition = new Vector3(x, y, 0));
         public static void Release() => input.Add(() => { Input.held = false; Input.up = true; });
         public static void Key(KeyCode k) => input.Add(() => Input.keys.Add(k));
 
@@ -141,16 +141,12 @@ namespace UnityEngine
         // after Update: colliders that start to overlap (world boxes, rotation ignored) get OnTriggerEnter
         static void Triggers()
         {
-            var cols = new List<Collider>();
-            foreach (var go in objects)
-                if (go.live)
-                    foreach (var c in go.components)
-                        if (c is Collider col) cols.Add(col);
-            var boxes = cols.ConvertAll(c => c.Box());
+            var cols = Object.FindObjectsOfType<Collider>();
+            var boxes = Array.ConvertAll(cols, c => c.Box());
             var now = new HashSet<(Collider, Collider)>();
             var enter = new List<(Collider, Collider)>();
-            for (int i = 0; i < cols.Count; i++)
-                for (int j = i + 1; j < cols.Count; j++)
+            for (int i = 0; i < cols.Length; i++)
+                for (int j = i + 1; j < cols.Length; j++)
                 {
                     Vector3 a = boxes[i].Item1, ha = boxes[i].Item2, b = boxes[j].Item1, hb = boxes[j].Item2;
                     if (Math.Abs(a.x - b.x) < ha.x + hb.x && Math.Abs(a.y - b.y) < ha.y + hb.y && Math.Abs(a.z - b.z) < ha.z + hb.z)
@@ -265,11 +261,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Return = 13,
-        Escape = 27,
-        Space = 32
+        Escape = 27
     }
 
     // One finger (mouse button 0) and keys, set by the host between frames.
@@ -285,7 +277,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
         public static bool GetMouseButtonUp(int button) => button == 0 && up;
         // a key press is down and up within its frame
-        public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
         public static bool GetKeyUp(KeyCode key) => keys.Contains(key);
 
         internal static void Reset()
@@ -293,7 +284,6 @@ namespace UnityEngine
             held = down = up = false;
             keys.Clear();
             mousePosition = Vector3.zero;
-            multiTouchEnabled = true;
         }
     }
 
@@ -326,7 +316,7 @@ namespace UnityEngine
             var dir = Path.GetDirectoryName(Path.Combine(Application.dataPath, "Resources", path));
             if (!Directory.Exists(dir)) return null;
             foreach (var f in Directory.GetFiles(dir, Path.GetFileName(path) + ".*"))
-                if (!f.EndsWith(".meta")) return new TextAsset(File.ReadAllText(f)) { name = Path.GetFileName(path) };
+                return new TextAsset(File.ReadAllText(f));
             return null;
         }
 

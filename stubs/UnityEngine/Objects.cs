@@ -23,37 +23,20 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !Dead(o);
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
         public override int GetHashCode() => base.GetHashCode();
-        public override string ToString() => name + " (" + GetType().FullName + ")";
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            if (original is GameObject go) return Copier.Copy(go, parent) as T;
-            if (original is Component c) return Copier.Copy(c.gameObject, parent).GetComponent(c.GetType()) as T;
-            throw new NotSupportedException("Instantiate " + original.GetType());
-        }
+        // the game instantiates only GameObjects
+        public static GameObject Instantiate(GameObject original, Transform parent = null) => Copier.Copy(original, parent);
 
         public static void Destroy(Object obj)
         {
             if (Dead(obj)) return;
-            if (obj is GameObject go) go.Kill(true);
-            else if (obj is Component c && !(c is Transform)) c.gameObject.RemoveComponent(c, true);
+            if (obj is GameObject go) go.Kill();
+            else if (obj is Component c && !(c is Transform)) c.gameObject.RemoveComponent(c);
             else if (!(obj is Transform)) obj.destroyed = true;
         }
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-            var go = target is Component c ? c.gameObject : (GameObject)target;
-            if (go.transform.parent != null) Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
-            else go.keep = true;
-        }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            var all = FindObjectsOfType<T>();
-            return all.Length > 0 ? all[0] : null;
-        }
+        // the game keeps root objects only
+        public static void DontDestroyOnLoad(Object target) { (target is Component c ? c.gameObject : (GameObject)target).keep = true; }
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
@@ -71,8 +54,6 @@ namespace UnityEngine
         internal List<Component> components = new List<Component>();
         internal bool self = true, keep, asset;
         public string tag = "Untagged";
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
@@ -98,12 +79,10 @@ namespace UnityEngine
             Engine.LiveChanged(this, was);
         }
 
-        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-
-        public Component AddComponent(Type type)
+        public T AddComponent<T>() where T : Component
         {
-            if (type == typeof(RectTransform)) { ((Transform)components[0]).MakeRect(); return components[0]; }
-            var c = (Component)Activator.CreateInstance(type, true);
+            if (typeof(T) == typeof(RectTransform)) { transform.MakeRect(); return (T)components[0]; }
+            var c = (T)Activator.CreateInstance(typeof(T), true);
             c.go = this;
             if (components.Count > 0 && (c is UI.Graphic || c is UI.Selectable)) transform.MakeRect();
             components.Add(c);
@@ -119,14 +98,7 @@ namespace UnityEngine
             return default;
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (var c in components)
-                if (type.IsInstanceOfType(c)) return c;
-            return null;
-        }
-
-        public void SendMessage(string methodName, object value = null)
+        public void SendMessage(string methodName, object value)
         {
             bool found = false;
             foreach (var c in components.ToArray())
@@ -147,9 +119,9 @@ namespace UnityEngine
             foreach (var t in transform.children.ToArray()) t.gameObject.Walk(f);
         }
 
-        internal void RemoveComponent(Component c, bool messages)
+        internal void RemoveComponent(Component c)
         {
-            if (messages && c is MonoBehaviour mb && mb.awake)
+            if (c is MonoBehaviour mb && mb.awake)
             {
                 if (live) Engine.Disable(mb);
                 Engine.Send(mb, "OnDestroy", null);
@@ -158,18 +130,15 @@ namespace UnityEngine
             c.destroyed = true;
         }
 
-        // Destroy: OnDisable and OnDestroy (when messages), then the whole subtree is gone
-        internal void Kill(bool messages)
+        // Destroy: OnDisable and OnDestroy, then the whole subtree is gone
+        internal void Kill()
         {
             var all = new List<GameObject>();
             Walk(all.Add);
-            if (messages)
-            {
-                if (live) Engine.LiveChanged(this, true, false);
-                foreach (var go in all)
-                    foreach (var c in go.components.ToArray())
-                        if (c is MonoBehaviour mb && mb.awake) Engine.Send(mb, "OnDestroy", null);
-            }
+            if (live) Engine.LiveChanged(this, true, false);
+            foreach (var go in all)
+                foreach (var c in go.components.ToArray())
+                    if (c is MonoBehaviour mb && mb.awake) Engine.Send(mb, "OnDestroy", null);
             foreach (var go in all)
             {
                 go.destroyed = true;
@@ -191,7 +160,6 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) => go.tag == tag;
         public T GetComponent<T>() => go.GetComponent<T>();
-        public void SendMessage(string methodName, object value = null) => go.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -248,18 +216,17 @@ namespace UnityEngine
 
     public enum Space { World, Self }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentT;
         internal List<Transform> children = new List<Transform>();
         public Vector3 localPosition, localScale = Vector3.one;
         public Quaternion localRotation = Quaternion.identity;
 
-        public Transform parent { get => parentT; set => SetParent(value, true); }
+        public Transform parent => parentT;
         public Transform root => parentT == null ? this : parentT.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         public Vector3 lossyScale => parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale);
 
@@ -282,28 +249,18 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
 
-        public void SetParent(Transform p) => SetParent(p, true);
-
+        // the game always keeps the local values (worldPositionStays false)
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == parentT) return;
-            Vector3 pos = position, scale = lossyScale;
-            Quaternion rot = rotation;
             bool was = go.live;
             parentT?.children.Remove(this);
             parentT = p;
             p?.children.Add(this);
-            if (worldPositionStays)
-            {
-                position = pos;
-                rotation = rot;
-                localScale = p == null ? scale : Unscale(scale, p.lossyScale);
-            }
             Engine.LiveChanged(go, was);
         }
 
@@ -335,45 +292,29 @@ namespace UnityEngine
     {
         public enum Axis { Horizontal, Vertical }
 
-        public Vector2 sizeDelta;
-
         public Vector2 anchoredPosition
         {
             get => new Vector2(localPosition.x, localPosition.y);
             set => localPosition = new Vector3(value.x, value.y, localPosition.z);
         }
 
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            if (axis == Axis.Horizontal) sizeDelta.x = size; else sizeDelta.y = size;
-        }
+        // no layout: nothing reads a size
+        public void SetSizeWithCurrentAnchors(Axis axis, float size) { }
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal float seconds;
 
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
+    public sealed class WaitForEndOfFrame
     {
-    }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
     }
 
     // A running coroutine: a stack of nested IEnumerators and what the top one waits for.
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
@@ -512,7 +453,7 @@ namespace UnityEngine
             var go = new GameObject(o.name) { tag = o.tag, self = o.self };
             map[o] = go;
             var t = o.transform;
-            if (t is RectTransform r) { go.transform.MakeRect(); ((RectTransform)go.transform).sizeDelta = r.sizeDelta; }
+            if (t is RectTransform) go.transform.MakeRect();
             var ct = go.transform;
             ct.localPosition = t.localPosition;
             ct.localRotation = t.localRotation;

@@ -73,12 +73,7 @@ namespace UnityEngine
             return Prefs.floats.TryGetValue(key, out value) ? value : defaultValue;
         }
 
-        public static string GetString(string key)
-        {
-            return GetString(key, "");
-        }
-
-        public static string GetString(string key, string defaultValue)
+        public static string GetString(string key, string defaultValue = "")
         {
             string value;
             return Prefs.strings.TryGetValue(key, out value) ? value : (defaultValue ?? "");
@@ -88,11 +83,6 @@ namespace UnityEngine
         {
             Store s = Prefs;
             return s.ints.ContainsKey(key) || s.floats.ContainsKey(key) || s.strings.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Remove(key);
         }
 
         public static void DeleteAll()

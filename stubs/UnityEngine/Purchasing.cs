@@ -1,7 +1,7 @@
-// Stands in for Unity IAP (UnityEngine.Purchasing): the types the game's InAppPurchaser names. They hold values;
-// nothing initialises UnityPurchasing in this game (purchases go through the Android activity's pay).
+// Stands in for Unity IAP (UnityEngine.Purchasing): the types the game's InAppPurchaser names. Nothing initialises
+// UnityPurchasing in this game (purchases go through the Android activity's pay), so no store, product or purchase
+// ever exists: the builder only hands itself back.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
 {
@@ -23,26 +23,21 @@ namespace UnityEngine.Purchasing
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public interface IPurchasingModule
     {
     }
 
-    public interface IStoreExtension
-    {
-    }
-
-    public interface IAppleExtensions : IStoreExtension
+    public interface IAppleExtensions
     {
         void RestoreTransactions(Action<bool> callback);
     }
 
     public interface IExtensionProvider
     {
-        T GetExtension<T>() where T : IStoreExtension;
+        T GetExtension<T>();
     }
 
     public interface IStoreController
@@ -60,67 +55,36 @@ namespace UnityEngine.Purchasing
 
     public class StandardPurchasingModule : IPurchasingModule
     {
-        static readonly StandardPurchasingModule instance = new StandardPurchasingModule();
-
         public static StandardPurchasingModule Instance()
         {
-            return instance;
+            return new StandardPurchasingModule();
         }
     }
 
     public class ProductDefinition
     {
-        public string id { get; private set; }
-        public ProductType type { get; private set; }
-
-        public ProductDefinition(string id, ProductType type)
-        {
-            this.id = id;
-            this.type = type;
-        }
+        public string id { get; }
     }
 
     public class Product
     {
-        public ProductDefinition definition { get; private set; }
-        public bool availableToPurchase { get; private set; }
-
-        public Product(ProductDefinition definition, bool availableToPurchase)
-        {
-            this.definition = definition;
-            this.availableToPurchase = availableToPurchase;
-        }
+        public ProductDefinition definition { get; }
+        public bool availableToPurchase { get; }
     }
 
-    public class ProductCollection
+    // a store's own list
+    public abstract class ProductCollection
     {
-        readonly List<Product> all;
-
-        public ProductCollection(List<Product> all)
-        {
-            this.all = all;
-        }
-
-        public Product WithID(string id)
-        {
-            return all.Find(p => p.definition.id == id);
-        }
+        public abstract Product WithID(string id);
     }
 
     public class PurchaseEventArgs
     {
-        public Product purchasedProduct { get; private set; }
-
-        public PurchaseEventArgs(Product purchasedProduct)
-        {
-            this.purchasedProduct = purchasedProduct;
-        }
+        public Product purchasedProduct { get; }
     }
 
     public class ConfigurationBuilder
     {
-        public readonly List<ProductDefinition> products = new List<ProductDefinition>();
-
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest)
         {
             return new ConfigurationBuilder();
@@ -128,7 +92,6 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.Add(new ProductDefinition(id, type));
             return this;
         }
     }

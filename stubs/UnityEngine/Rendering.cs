@@ -1,5 +1,6 @@
 // Stands in for Unity's engine: renderers, materials, textures, sprites, particles, animation, cameras, text meshes
-// and colliders. They hold their values and draw nothing (no screen); colliders feed the engine's trigger check.
+// and colliders. They hold the values the game reads back and draw nothing (no screen); colliders feed the engine's
+// trigger check.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -49,14 +50,13 @@ namespace UnityEngine
         public Material(Shader shader) { name = shader.name; }
 
         Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-        HashSet<string> off = new HashSet<string>();
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : default;
         public void SetColor(string name, Color value) { colors[name] = value; }
-        public void SetTexture(string name, Texture value) { textures[name] = value; }
-        public void DisableKeyword(string keyword) { off.Add(keyword); }
+        // nothing is drawn, so nothing reads textures or keywords
+        public void SetTexture(string name, Texture value) { }
+        public void DisableKeyword(string keyword) { }
     }
 
     public class Texture : Object
@@ -145,9 +145,7 @@ namespace UnityEngine
 
     public sealed class CanvasRenderer : Component
     {
-        internal float alpha = 1;
-
-        public void SetAlpha(float alpha) { this.alpha = alpha; }
+        public void SetAlpha(float alpha) { }
     }
 
     public class Camera : Behaviour
@@ -165,15 +163,13 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        public string state;
-
-        public void Play(string stateName, int layer, float normalizedTime) { state = stateName; }
+        public void Play(string stateName, int layer, float normalizedTime) { }
         public void StopPlayback() { }
     }
 
     public sealed class Animation : Behaviour
     {
-        public bool Play() => true;
+        public void Play() { }
     }
 
     public sealed class ParticleSystem : Component
@@ -218,20 +214,17 @@ namespace UnityEngine
         }
     }
 
-    public class Collider : Component
+    public abstract class Collider : Component
     {
-        public Vector3 center;
-
-        // world centre and half extents (axis-aligned, rotation ignored)
+        // world centre and half extents (centred on the object, axis-aligned, rotation ignored)
         internal (Vector3, Vector3) Box()
         {
-            var t = transform;
-            var s = t.lossyScale;
+            var s = transform.lossyScale;
             s = new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z));
-            return (t.position + Vector3.Scale(t.lossyScale, center), Vector3.Scale(s, Extent) / 2);
+            return (transform.position, Vector3.Scale(s, Extent) / 2);
         }
 
-        internal virtual Vector3 Extent => Vector3.zero;
+        internal abstract Vector3 Extent { get; }
     }
 
     public class BoxCollider : Collider
@@ -241,10 +234,9 @@ namespace UnityEngine
         internal override Vector3 Extent => size;
     }
 
+    // Unity's default radius, 0.5
     public class SphereCollider : Collider
     {
-        public float radius = 0.5f;
-
-        internal override Vector3 Extent => Vector3.one * (radius * 2);
+        internal override Vector3 Extent => Vector3.one;
     }
 }
