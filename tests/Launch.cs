@@ -10,9 +10,18 @@ using Xunit;
 // Launches of the app that the tests share.
 static class Launch
 {
+    static readonly string root = Path.Combine(Path.GetTempPath(), "program-tests");
+
+    // the last run's data goes (each launch copies the songs)
+    static Launch()
+    {
+        if (Directory.Exists(root))
+            Directory.Delete(root, true);
+    }
+
     public static string NewDir()
     {
-        return Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
+        return Path.Combine(root, Guid.NewGuid().ToString("N"));
     }
 
     // The app quits and starts again on the same data.
