@@ -5,7 +5,8 @@ using UnityEngine;
 
 // dotnet run --project example -- [--data DIR] [--seed N] [--storage DIR] [COMMAND ...]
 // Commands come from the arguments, then from standard input, one a line (standard input is read when it is
-// not a terminal, or when no command was given). At the end the app quits (OnApplicationQuit, prefs saved).
+// not a terminal, or when no command was given). At the end the app quits (OnApplicationQuit, prefs saved),
+// unless it quit before (`quit`, Application.Quit): then no further command is read.
 public static class Program
 {
     static readonly string[] commands = { "frames", "seconds", "tap", "press", "move", "release", "key", "click", "pause", "resume", "quit", "show" };
@@ -52,6 +53,6 @@ public static class Program
     static bool Run(string line)
     {
         Console.Write(Host.Command(line));
-        return line.Trim() == "quit";
+        return Engine.quit;
     }
 }

@@ -193,4 +193,24 @@ public class HomeTests
         Host.Command("seconds 2");
         Assert.Equal("Home", Engine.sceneName);
     }
+
+    [Fact]
+    public void BackKeyOnHomeEndsTheProgram()
+    {
+        string dir = Launch.Home(() => PlayerPrefs.SetString("dailygift_date", DateTime.Now.ToString()));
+        StringWriter output = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(output);
+        Console.SetIn(new StringReader("show\n"));
+        try
+        {
+            Assert.Equal(0, Program.Main(new[] { "--data", dir, "seconds 1", "key Escape", "seconds 1", "show" }));
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.Single(Engine.log, "Application.Quit");
+        Assert.DoesNotContain("scene:", output.ToString());
+    }
 }

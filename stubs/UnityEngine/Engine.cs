@@ -23,6 +23,7 @@ namespace UnityEngine
 
         public static List<string> log = new List<string>();
         public static string sceneName = "";
+        public static bool quit;
         public static string storageRoots = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
 
         public static void Reset()
@@ -42,6 +43,7 @@ namespace UnityEngine
             touching.Clear();
             pendingScene = null;
             sceneName = "";
+            quit = false;
             log.Clear();
             Time.Reset();
             Input.Reset();
@@ -82,6 +84,7 @@ namespace UnityEngine
         {
             SendAll("OnApplicationQuit", null);
             PlayerPrefs.Save();
+            quit = true;
         }
 
         public static void Frame(float dt = 1f / 60)
