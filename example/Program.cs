@@ -35,17 +35,16 @@ public static class Program
         if (storage != null)
             Engine.storageRoots = storage;
 
-        bool quit = false;
         foreach (string line in lines)
-            if (quit = Run(line))
+            if (Run(line))
                 break;
-        if (!quit && (Console.IsInputRedirected || lines.Count == 0))
+        if (!Engine.quit && (Console.IsInputRedirected || lines.Count == 0))
         {
             string line;
-            while (!quit && (line = Console.ReadLine()) != null)
-                quit = Run(line);
+            while (!Engine.quit && (line = Console.ReadLine()) != null)
+                Run(line);
         }
-        if (!quit)
+        if (!Engine.quit)
             Host.Command("quit");
         return 0;
     }

@@ -200,6 +200,7 @@ public class HomeTests
         string dir = Launch.Home(() => PlayerPrefs.SetString("dailygift_date", DateTime.Now.ToString()));
         StringWriter output = new StringWriter();
         TextWriter console = Console.Out;
+        TextReader input = Console.In;
         Console.SetOut(output);
         Console.SetIn(new StringReader("show\n"));
         try
@@ -209,6 +210,7 @@ public class HomeTests
         finally
         {
             Console.SetOut(console);
+            Console.SetIn(input);
         }
         Assert.Single(Engine.log, "Application.Quit");
         Assert.DoesNotContain("scene:", output.ToString());
