@@ -509,15 +509,17 @@ public class AnalyticHelper : MonoBehaviour
                             i++;
                         }
                     }
+                    Array.Resize(ref parameters, i);
                 }
                 queueData.Add(new KeyValuePair<string, Parameter[]>(name, parameters));
                 if (FirebaseSDK.firebaseStatus == FirebaseSDK.FirebaseStatus.READY)
                 {
-                    for (int i = 0; i < queueData.Count; i++)
+                    while (queueData.Count > 0)
                     {
-                        FirebaseAnalytics.LogEvent(queueData[i].Key, queueData[i].Value);
+                        var data = queueData[0];
+                        queueData.RemoveAt(0);
+                        FirebaseAnalytics.LogEvent(data.Key, data.Value);
                     }
-                    queueData.Clear();
                 }
             }
         }

@@ -49,8 +49,9 @@ public class AudioPlayer : MonoBehaviour
         androidMediaPlayer = new AndroidJavaObject("android.media.MediaPlayer");
     }
 
-    void Destroy()
+    void OnDestroy()
     {
+        if (instance != this) return;
         if (androidMediaPlayer != null)
         {
             androidMediaPlayer.Call("release");
@@ -109,6 +110,7 @@ public class AudioPlayer : MonoBehaviour
 
                     int priority = 1;
                     int id = androidSoundPool.Call<int>("load", afd, priority);
+                    afd.Call("close");
                     if (id != 0)
                     {
                         AudioPlayerData data = new AudioPlayerData();

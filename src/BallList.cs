@@ -89,6 +89,7 @@ public class BallList : MonoBehaviour
         }
         else if(selectedid != id)
         {
+            selectedBtn.SetActive(true);
             videoBtn.SetActive(false);
             purchaseBtn.SetActive(false);
             CoreData.SetSelectedBall(id);

@@ -401,7 +401,7 @@ public class Configuration : MonoBehaviour {
         {
             DateTime timestamp = DateTime.Now;
             timestamp = timestamp.AddDays(-1);
-            return timestamp.ToString();
+            return timestamp.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
         return date;
     }

@@ -208,7 +208,7 @@ public class CoreData : MonoBehaviour
     {
         if (Configuration.instance.forceTheme >= 0)
             return Configuration.instance.forceTheme;
-        if (!RemoteFilesData.instance.IsLocalSong(songID) && RemoteFilesData.instance.songList[songID].theme >= 0)
+        if (songID != null && !RemoteFilesData.instance.IsLocalSong(songID) && RemoteFilesData.instance.songList[songID].theme >= 0)
             return RemoteFilesData.instance.songList[songID].theme;
         int theme = instance.GetLocalSelectedThemeBySong(songID);
 
@@ -254,8 +254,8 @@ public class CoreData : MonoBehaviour
                 TopBar.instance.UpdateDiamond(-price, Income_Type.NONE);
             if (price >= 0)
                 AnalyticHelper.Item_Buy(Buy_Type.SONG, song.name, price, id);
-            PlayerPrefs.SetString(id, SONGTYPE.OPEN.ToString());
             PlayerPrefs.SetInt("SongUnlockCount", SongUnlockCount() + 1);
+            PlayerPrefs.SetString(id, SONGTYPE.OPEN.ToString());
             if (achievement)
             {
                 AchievementObj.CheckTypes(AchievementType.UNLOCK_SONG_5, AchievementType.UNLOCK_SONG_10, AchievementType.UNLOCK_SONG_ALL);
@@ -297,7 +297,7 @@ public class CoreData : MonoBehaviour
 
     public int[] GetThemeArray()
     {
-        if (themeArray == null || themeArray.Length != Configuration.instance.totalThemes - 1)
+        if (themeArray == null || themeArray.Length != Configuration.instance.totalThemes - (RemoteCfg.GetBool(RemoteCfg.Key.Enable_NoelEvent) ? 1 : 0))
         {
             string array = PlayerPrefs.GetString("ThemeArray");
             if (themeArray != null)

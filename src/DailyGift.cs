@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -99,7 +100,10 @@ public class DailyGift : PopupUI
     public static int GetActiveDay()
     {
         int activedDay = -1;
-        System.DateTime lastTime = System.DateTime.Parse(Configuration.GetDailyGiftDate());
+        // saved in the invariant format; a date saved before in the device's format still reads
+        System.DateTime lastTime;
+        if (!System.DateTime.TryParse(Configuration.GetDailyGiftDate(), CultureInfo.InvariantCulture, DateTimeStyles.None, out lastTime))
+            lastTime = System.DateTime.Parse(Configuration.GetDailyGiftDate());
         int passDay = (System.DateTime.Now - lastTime.Date).Days;
         if (lastTime > System.DateTime.Now) // Time cheat - roll back time
         {
@@ -110,7 +114,7 @@ public class DailyGift : PopupUI
         if (passDay > 1)
         {
             // time long enough to have another active day
-            Configuration.SetDailyGift(-2, System.DateTime.Now.AddDays(-1).ToString());
+            Configuration.SetDailyGift(-2, System.DateTime.Now.AddDays(-1).ToString(CultureInfo.InvariantCulture));
             activedDay = 0;
         }
         else
@@ -126,7 +130,7 @@ public class DailyGift : PopupUI
                 }
                 else
                 {
-                    Configuration.SetDailyGift(-2, System.DateTime.Now.AddDays(-1).ToString());
+                    Configuration.SetDailyGift(-2, System.DateTime.Now.AddDays(-1).ToString(CultureInfo.InvariantCulture));
                     activedDay = 0;
                 }
             }
@@ -202,7 +206,7 @@ public class DailyGift : PopupUI
             }
 
             ReceivedDay(activedDay, true);
-            Configuration.SetDailyGift(activedDay, System.DateTime.Now.ToString());
+            Configuration.SetDailyGift(activedDay, System.DateTime.Now.ToString(CultureInfo.InvariantCulture));
             SoundManager.instance.PlayGameButton();
 
             claimBtn.SetActive(false);

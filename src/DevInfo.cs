@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using UnityEngine;
 using Facebook.Unity;
 using Firebase.InstanceId;
@@ -38,7 +39,7 @@ public class DevInfo : PopupUI
                     {
                         if (!(task.IsCanceled || task.IsFaulted) && task.IsCompleted)
                             value.text = task.Result;
-                    });
+                    }, TaskScheduler.FromCurrentSynchronizationContext());
                     break;
                 case "Facebook":
                     value.text = Facebook.Unity.Settings.FacebookSettings.AppId;

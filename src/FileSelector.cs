@@ -15,7 +15,7 @@ public class FileSelector : PopupUI
     List<GameObject> buttonList;
     public static FileSelector instance;
     public string currentFolder;
-    string[] mainFolder;
+    string[] mainFolder = new string[0];
     float positionY;
     public RectTransform container;
     float startY;

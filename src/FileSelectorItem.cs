@@ -67,7 +67,8 @@ public class FileSelectorItem : MonoBehaviour
 		DirectoryInfo[] subDirs = dirinfo.GetDirectories ();
 		for (int j = 0; j < subDirs.Length; j++) 
 		{
-			ScanDirectories (subDirs [j].FullName);
+			if (Util.CanReadDirectory(subDirs[j].FullName))
+				ScanDirectories (subDirs [j].FullName);
 		}
 	}
 }

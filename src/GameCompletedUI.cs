@@ -223,6 +223,7 @@ public class GameCompletedUI : MonoBehaviour {
 
         unlockSongDesc.text = LocalizationManager.instance.GetLocalizedValue("NEW_SONG_CAN_UNLOCK");
         // Load Next Song (Not Unlocked)
+        nextSong = null;
         int diamond = CoreData.instance.GetDiamonds();
         foreach (Item item in RemoteFilesData.instance.songList.Values) {
             SONGTYPE st = CoreData.GetSongType(item.path, item.type);

@@ -259,7 +259,7 @@ public class Platform : MonoBehaviour
     {
         if (type == PLATFORM_TYPE.Platform)
         {
-            return sr[0].color;
+            return ma[0].color;
         }
         else
         {
@@ -537,10 +537,9 @@ public class Platform : MonoBehaviour
         t = 0;
         if (timer > 0)
         {
-            tStep = Time.deltaTime / timer;
-
             while (t < 1)
             {
+                tStep = Time.deltaTime / timer;
                 t += tStep;
 
                 float s = Mathf.Lerp(0.006f, 0.03f, t);

@@ -51,6 +51,9 @@ public class PosterManager : MonoBehaviour {
 	}
 	public void Reset(int id) {
 		StopAllCoroutines ();
+		if (posterZoomEffect != null) {
+			posterZoomEffect.gameObject.SetActive (true);
+		}
 		for (int i = 0; i < posterBgs.Length; i++) {
 			posterBgs [i].gameObject.SetActive (false);
 		}

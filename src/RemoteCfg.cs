@@ -343,7 +343,7 @@ public class RemoteCfg : MonoBehaviour
 	{
 		Debug.Log("Fetching data...");
 		System.Threading.Tasks.Task fetchTask = FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero);
-		return fetchTask.ContinueWith(FetchComplete);
+		return fetchTask.ContinueWith(FetchComplete, TaskScheduler.FromCurrentSynchronizationContext());
 	}
 
 	void FetchComplete(Task fetchTask) {

@@ -238,7 +238,8 @@ public class RemoteFilesData : MonoBehaviour
             if (retry_times < 5)
             {
                 retry_times++;
-                StartCoroutine(DownloadMp3Data(song));
+                downloadCoroutine = StartCoroutine(DownloadMp3Data(song));
+                yield break;
             }
             else
             {
@@ -459,7 +460,7 @@ public class RemoteFilesData : MonoBehaviour
     }
     public bool IsLocalSong(string songpath)
     {
-        return localSongList.ContainsKey(songpath);
+        return songpath != null && localSongList.ContainsKey(songpath);
     }
 
     #endregion

@@ -669,7 +669,7 @@ public class Spawner : MonoBehaviour, GameSubscriber
         SuperpoweredSDK.instance.SetPosition(time, false);
         if (time < 0)
         {
-            StartCoroutine(PlayMusicDelay(time));
+            StartCoroutine(PlayMusicDelay(-time));
         }
         else
         {

@@ -67,7 +67,7 @@ public class SuperpoweredSDK : MonoBehaviour {
 		if(!Configuration.instance.isSuperpowered)
 		{
 			audioSource.loop = isLoop;
-			StartCoroutine(AudioClipLoadMusic(path));
+			StartCoroutine(AudioClipLoadMusic(path, isPlayAfterLoad));
 		}
 		else
 		{
@@ -75,7 +75,7 @@ public class SuperpoweredSDK : MonoBehaviour {
 		}
 	}
 
-	IEnumerator AudioClipLoadMusic(string path)
+	IEnumerator AudioClipLoadMusic(string path, bool isPlayAfterLoad)
 	{
 		WWW www = new WWW("file://" + path);
 
@@ -92,12 +92,15 @@ public class SuperpoweredSDK : MonoBehaviour {
 			{
 				audioSource.clip = ac;
 				isReady = true;
+				if(isPlayAfterLoad)
+					audioSource.Play();
 			}
 			else
 			{
 				isReady = false;
 			}
 		}
+		www.Dispose();
 	}
 
 	public void RemoveMusic(string path)
@@ -352,9 +355,9 @@ public class SuperpoweredSDK : MonoBehaviour {
 		if (timer > 0)
 		{
 			percent = 0;
-			stepPercent = Time.unscaledDeltaTime / timer;
 			while (percent < 1)
 			{
+				stepPercent = Time.unscaledDeltaTime / timer;
 				percent += stepPercent;
 				SetVolume(Mathf.Lerp(volumeStart, volumeEnd, percent));
 				yield return null;
@@ -364,7 +367,7 @@ public class SuperpoweredSDK : MonoBehaviour {
 		SetVolume(volumeEnd);
 		if (resetPosition)
 		{
-			SuperpoweredSDK.instance.SetPosition(0);
+			SuperpoweredSDK.instance.SetPosition(0, true);
 		}
 	}
 
@@ -388,9 +391,9 @@ public class SuperpoweredSDK : MonoBehaviour {
 			if (timer > 0 && volumeEnd > 0)
 			{
 				percent = 0;
-				stepPercent = Time.unscaledDeltaTime / timer;
 				while (percent < 1)
 				{
+					stepPercent = Time.unscaledDeltaTime / timer;
 					percent += stepPercent;
 					SetVolume(Mathf.Lerp(volumeStart, volumeEnd, percent));
 					yield return null;

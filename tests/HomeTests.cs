@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -52,6 +53,37 @@ public class HomeTests
         Host.Start(Launch.NewDir());
         Configuration.SetDailyGift(lastDay, DateTime.Now.AddDays(daysAgo).ToString());
         Assert.Equal(day, DailyGift.GetActiveDay());
+    }
+
+    [Fact]
+    public void DailyGiftDateReadsTheSameAfterTheDeviceLocaleChanges()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            Host.Start(Launch.NewDir());
+            Configuration.SetDailyGift(1, DateTime.Now.AddDays(-3).ToString(CultureInfo.InvariantCulture));
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+            Assert.Equal(0, DailyGift.GetActiveDay());      // a missed day: day 1 again, saved as a day back
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            Assert.Equal(0, DailyGift.GetActiveDay());
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
+    public void ThemesKeepTheirShuffledOrderAndOneCanBeChosen()
+    {
+        Launch.Home(() => PlayerPrefs.SetInt("rc_Enable_NoelEvent", 0));
+        int[] themes = CoreData.instance.GetThemeArray();
+        Assert.Equal(Configuration.instance.totalThemes, themes.Length);
+        Assert.Same(themes, CoreData.instance.GetThemeArray());
+        Assert.Equal(string.Join(",", themes), PlayerPrefs.GetString("ThemeArray"));
+        Assert.Equal("", Host.Command("click CoreData.SetSelectedTheme 3"));
+        Assert.Equal(3, PlayerPrefs.GetInt("selected_theme"));
     }
 
     [Fact]

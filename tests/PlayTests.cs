@@ -5,10 +5,11 @@ using Xunit;
 public class PlayTests
 {
     // The first launch: the tutorial song's game screen, ready for the first touch.
-    static void Game(bool autoPlay = false)
+    static void Game(bool autoPlay = false, bool superpowered = true)
     {
         Host.Start(Launch.NewDir());
         PlayerPrefs.SetInt("isAutoPlay", autoPlay ? 1 : 0);
+        PlayerPrefs.SetInt("IsSuperpowered", superpowered ? 1 : 0);
         Host.Command("seconds 5");
         Assert.Equal("GamePlay", Engine.sceneName);
     }
@@ -80,6 +81,30 @@ public class PlayTests
         Host.Command("pause");
         Assert.Equal(0, Time.timeScale);
         Assert.Contains("paused", Host.Command("show"));
+    }
+
+    [Fact]
+    public void WithoutSuperpoweredAPauseKeepsTheMusicStill()
+    {
+        Game(false, false);
+        Host.Command("press 540 900");
+        Host.Command("seconds 1.2");
+        Assert.True(SuperpoweredSDK.instance.IsPlaying());
+        Host.Command("release");
+        Host.Command("seconds 1");
+        Assert.False(SuperpoweredSDK.instance.IsPlaying());
+    }
+
+    [Fact]
+    public void AStartBeforeTheSongHoldsTheMusicBackThatLong()
+    {
+        Game();
+        RemoteCfg.instance.RemoteDict[RemoteCfg.Key.FixLatency] = -RemoteFilesData.instance.noteDatas[0].timeAppear - 0.5f;
+        Host.Command("press 540 900");
+        Host.Command("seconds 0.3");
+        Assert.False(SuperpoweredSDK.instance.IsPlaying());
+        Host.Command("seconds 0.4");
+        Assert.True(SuperpoweredSDK.instance.IsPlaying());
     }
 
     [Fact]

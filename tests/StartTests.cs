@@ -92,6 +92,20 @@ public class StartTests
     }
 
     [Fact]
+    public void AnotherSongStopsTheRetriesOfAFailingDownload()
+    {
+        using (Server server = Songs("s/"))
+        {
+            Home(Mirrors(server.url + "s/", server.url + "s/", server.url + "s/"));
+            Host.Command("click RemoteFilesData.PrepareRemoteData Nightfall.mp3");     // not on the server
+            Host.Command("click RemoteFilesData.PrepareRemoteData Sunrise.mp3");
+            Host.Command("seconds 1");
+            Assert.Equal(FILE_DATA_STATUS.READY, RemoteFilesData.instance.currentFileStatus);
+            Assert.Equal(new[] { "s/Nightfall.mp3", "s/Nightfall.mp3", "s/Sunrise.mp3", "s/Sunrise.mid" }, server.requests);
+        }
+    }
+
+    [Fact]
     public void ASongIsDownloadedAgainOnlyWhenItsVersionRises()
     {
         using (Server server = Songs("s/"))

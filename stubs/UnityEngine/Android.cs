@@ -186,6 +186,10 @@ namespace UnityEngine
                 return new FileInfo(path).Length;
             }
 
+            public void close()
+            {
+            }
+
             public float Seconds()
             {
                 return new AudioClip(File.ReadAllBytes(path)).length;

@@ -1,9 +1,10 @@
-// Stands in for Unity's engine: the player loop (frames, messages, coroutines, triggers, scenes) that a host drives
+// Stands in for Unity's engine: the player loop (frames, messages, coroutines, main-thread work, triggers, scenes) that a host drives
 // through Engine, and Time, Input, Screen, Debug, Resources, SceneManager, GUIUtility.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -20,6 +21,7 @@ namespace UnityEngine
         static List<Action> input = new List<Action>();
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
         static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        static MainThread mainThread = new MainThread();
 
         public static List<string> log = new List<string>();
         public static string sceneName = "";
@@ -47,6 +49,8 @@ namespace UnityEngine
             log.Clear();
             Time.Reset();
             Input.Reset();
+            mainThread = new MainThread();
+            SynchronizationContext.SetSynchronizationContext(mainThread);
         }
 
         public static void RegisterScene(string name, Action build) { scenes[name] = build; }
@@ -90,6 +94,7 @@ namespace UnityEngine
         public static void Frame(float dt = 1f / 60)
         {
             Time.Advance(dt);
+            mainThread.Run();
             var messages = posted.ToArray();
             posted.Clear();
             foreach (var m in messages)
@@ -126,6 +131,24 @@ namespace UnityEngine
                 var s = pendingScene;
                 pendingScene = null;
                 LoadScene(s);
+            }
+        }
+
+        // Unity's main-thread context: work posted to it from other threads (task continuations) runs in the next frame
+        class MainThread : SynchronizationContext
+        {
+            readonly List<(SendOrPostCallback, object)> work = new List<(SendOrPostCallback, object)>();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                lock (work) work.Add((d, state));
+            }
+
+            public void Run()
+            {
+                (SendOrPostCallback, object)[] now;
+                lock (work) { now = work.ToArray(); work.Clear(); }
+                foreach (var (d, state) in now) d(state);
             }
         }
 

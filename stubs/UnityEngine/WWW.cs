@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
@@ -74,6 +74,11 @@ namespace UnityEngine
         public AudioClip GetAudioClip()
         {
             return new AudioClip(bytes);
+        }
+
+        // the request holds nothing once done
+        public void Dispose()
+        {
         }
     }
 }
