@@ -666,7 +666,7 @@ public class Spawner : MonoBehaviour, GameSubscriber
         {
             time = delayTime + RemoteCfg.GetFloat(RemoteCfg.Key.FixLatency);
         }
-        SuperpoweredSDK.instance.SetPosition(time, false);
+        SuperpoweredSDK.instance.SetPosition(time, time < 0);
         if (time < 0)
         {
             StartCoroutine(PlayMusicDelay(-time));

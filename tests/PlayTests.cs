@@ -95,10 +95,12 @@ public class PlayTests
         Assert.False(SuperpoweredSDK.instance.IsPlaying());
     }
 
-    [Fact]
-    public void AStartBeforeTheSongHoldsTheMusicBackThatLong()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void AStartBeforeTheSongHoldsTheMusicBackThatLong(bool superpowered)
     {
-        Game();
+        Game(false, superpowered);
         RemoteCfg.instance.RemoteDict[RemoteCfg.Key.FixLatency] = -RemoteFilesData.instance.noteDatas[0].timeAppear - 0.5f;
         Host.Command("press 540 900");
         Host.Command("seconds 0.3");
