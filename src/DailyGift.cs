@@ -101,9 +101,10 @@ public class DailyGift : PopupUI
     {
         int activedDay = -1;
         // saved in the invariant format; a date saved before in the device's format still reads
+        string date = Configuration.GetDailyGiftDate();
         System.DateTime lastTime;
-        if (!System.DateTime.TryParse(Configuration.GetDailyGiftDate(), CultureInfo.InvariantCulture, DateTimeStyles.None, out lastTime))
-            lastTime = System.DateTime.Parse(Configuration.GetDailyGiftDate());
+        if (!System.DateTime.TryParse(date, CultureInfo.InvariantCulture, DateTimeStyles.None, out lastTime))
+            lastTime = System.DateTime.Parse(date);
         int passDay = (System.DateTime.Now - lastTime.Date).Days;
         if (lastTime > System.DateTime.Now) // Time cheat - roll back time
         {
