@@ -83,8 +83,8 @@ public class Configuration : MonoBehaviour {
 
         diamondsVideoBonus = RemoteCfg.GetInt(RemoteCfg.Key.Diamond_Video_1st);
 
-        int isovn = RemoteCfg.GetInt(RemoteCfg.Key.Enable_Superpowered);
-        isSuperpowered = (PlayerPrefs.GetInt("IsSuperpowered", isovn) == 1 ? true : false);
+        int superpoweredDefault = RemoteCfg.GetInt(RemoteCfg.Key.Enable_Superpowered);
+        isSuperpowered = (PlayerPrefs.GetInt("IsSuperpowered", superpoweredDefault) == 1 ? true : false);
 #if UNITY_ANDROID || UNITY_IOS
         Application.targetFrameRate = 60;
 #endif
