@@ -105,12 +105,8 @@ public class RemoteFilesData : MonoBehaviour
                 {
                     try
                     {
-                        var b = LoadFileBinary(midiPath);
-                        Difficulty diff = Difficulty.Medium;
-                        Action<List<NoteData>> ns = resSucess => noteDatas = resSucess;
-                        Action<String> ns1 = resError => { Debug.LogError("Error:" + resError);};
-                        NoteGeneration.LoadFileContent(b,
-                            diff, ns, ns1);
+                        NoteGeneration.LoadFileContent(byteMidi,
+                            Difficulty.Medium, resSucess => noteDatas = resSucess, resError => { Debug.LogError("Error:" + resError);});
                     }
                     catch (Exception ex)
                     {
@@ -364,16 +360,16 @@ public class RemoteFilesData : MonoBehaviour
 
     public static byte[] LoadFileBinary(string path)
     {
-        byte[] json = null;
+        byte[] bytes = null;
         if (File.Exists(path))
         {
             using (var stream = File.OpenRead(path))
             {
                 using (var br = new BinaryReader(stream))
-                    json = br.ReadBytes((int)stream.Length);
+                    bytes = br.ReadBytes((int)stream.Length);
             }
         }
-        return json;
+        return bytes;
     }
 
     public void LoadSongConfig()
