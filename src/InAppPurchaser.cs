@@ -31,7 +31,7 @@ public class InAppPurchaser : MonoBehaviour, UnityEngine.Purchasing.IStoreListen
     public const string kProductIDP106 = "package_st_sale";
     public const string kProductIDP107 = "song_st_sale";
 
-    private static Dictionary<string, int> rf;
+    private static Dictionary<string, int> productIndexes;
     void Awake()
     {
         if (instance == null)
@@ -181,27 +181,26 @@ public class InAppPurchaser : MonoBehaviour, UnityEngine.Purchasing.IStoreListen
     {
         if (package != null)
         {
-            if (rf == null)
+            if (productIndexes == null)
             {
-                Dictionary<string, int> dictionary = new Dictionary<string, int>(12);
-                dictionary.Add("removeads", 0);
-                dictionary.Add("removeads_sale", 0);
-                dictionary.Add("diamond1", 1);
-                dictionary.Add("diamond1_sale", 1);
-                dictionary.Add("diamond2", 2);
-                dictionary.Add("diamond2_sale", 2);
-                dictionary.Add("diamond3", 3);
-                dictionary.Add("diamond3_sale", 3);
-                dictionary.Add("diamond4", 4);
-                dictionary.Add("diamond4_sale", 4);
-                dictionary.Add("package_st", 5);
-                dictionary.Add("package_st_sale", 5);
-                rf = dictionary;
+                productIndexes = new Dictionary<string, int>(12);
+                productIndexes.Add("removeads", 0);
+                productIndexes.Add("removeads_sale", 0);
+                productIndexes.Add("diamond1", 1);
+                productIndexes.Add("diamond1_sale", 1);
+                productIndexes.Add("diamond2", 2);
+                productIndexes.Add("diamond2_sale", 2);
+                productIndexes.Add("diamond3", 3);
+                productIndexes.Add("diamond3_sale", 3);
+                productIndexes.Add("diamond4", 4);
+                productIndexes.Add("diamond4_sale", 4);
+                productIndexes.Add("package_st", 5);
+                productIndexes.Add("package_st_sale", 5);
             }
-            int num;
-            if (rf.TryGetValue(package, out num))
+            int index;
+            if (productIndexes.TryGetValue(package, out index))
             {
-                switch (num)
+                switch (index)
                 {
                     case 0:
                         return 1;
