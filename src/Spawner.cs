@@ -704,18 +704,18 @@ public class Spawner : MonoBehaviour, GameSubscriber
         highScoreTrigger = CoreData.GetBestScore(song.path);
         var numberJump = fullTime/jumpTime;
 
-        int tileTotal1;
+        int tileTotal;
         if (RemoteFilesData.instance.noteDatas.Count > 0)
         {
             numberJump = RemoteFilesData.instance.noteDatas.Count;
-            tileTotal1 = RemoteFilesData.instance.noteDatas.Count;
+            tileTotal = RemoteFilesData.instance.noteDatas.Count;
         }
         else
         {
-            tileTotal1 = (int) numberJump + 1;
+            tileTotal = (int) numberJump + 1;
         }
         
-        endlessTrigger = tileTotal1;
+        endlessTrigger = tileTotal;
 
         percentTrigger = new List<int>{
             (int) (numberJump * 0.2f),
@@ -790,7 +790,6 @@ public class Spawner : MonoBehaviour, GameSubscriber
         foreach (var b in blockList)
         {
             b.gameObject.SetActive(true);
-            var x = b.transform.position.x;
             b.transform.position = Util.SetPositionX(b.transform.position, 0);
             b.Moving(false, 0, false, false);
             b.ClearFakeTiles();
@@ -1059,7 +1058,7 @@ public class Spawner : MonoBehaviour, GameSubscriber
         }
 
         var time = 0f;
-        var tempBool = false;
+        var updateKnobBool = false;
         var updateTextureBool = false;
         while (time < transition)
         {
@@ -1111,9 +1110,9 @@ public class Spawner : MonoBehaviour, GameSubscriber
 
             if (skinSet[next].knob != null)
             {
-                if (!tempBool && time > transition / 2)
+                if (!updateKnobBool && time > transition / 2)
                 {
-                    tempBool = true;
+                    updateKnobBool = true;
                     foreach (var sr in colorySprites)
                     {
                         sr.sprite = skinSet[next].knob;
