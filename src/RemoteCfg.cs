@@ -500,12 +500,12 @@ public class RemoteCfg : MonoBehaviour
 	{
 		try{
 			var strArr = GetString(key).Split(separator);
-			var arrInt = new float[strArr.Length];
+			var arrFloat = new float[strArr.Length];
 			for (var i=0; i<strArr.Length; i++) 
 			{
-				arrInt[i] = float.Parse(strArr[i]);
+				arrFloat[i] = float.Parse(strArr[i]);
 			}
-			return arrInt;
+			return arrFloat;
 		}
 		catch(Exception ex)
 		{
