@@ -17,7 +17,7 @@ public class AudioPlayer : MonoBehaviour
     {
         public int id;
         public float time;
-        public bool flag;
+        public bool loaded;
     }
 
     void Awake()
@@ -116,7 +116,7 @@ public class AudioPlayer : MonoBehaviour
                         AudioPlayerData data = new AudioPlayerData();
                         data.id = id;
                         data.time = time;
-                        data.flag = true;
+                        data.loaded = true;
                         dictionary.Add(name, data);
                     }
                 }
@@ -131,7 +131,7 @@ public class AudioPlayer : MonoBehaviour
             Stop(channel);
 
             AudioPlayerData data;
-            if (Configuration.instance.SoundIsOn() && dictionary.TryGetValue(name, out data) && data.flag == true)
+            if (Configuration.instance.SoundIsOn() && dictionary.TryGetValue(name, out data) && data.loaded == true)
             {
                 int priority = 0;			// 최저(0)~ 최상(?)
                 int repeat = loop == false ? 0 : -1;   // 0=1회재생, -1무한반복, N=>Nx1회 반복
