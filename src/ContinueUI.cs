@@ -54,7 +54,7 @@ public class ContinueUI : MonoBehaviour
         {
             GameController.controller.GameContinue(SONG_PLAY_COST.Diamonds);
             TopBar.instance.UpdateDiamond(-continuePrice, Income_Type.NONE);
-            alreadyUseDiamond = true; ;
+            alreadyUseDiamond = true;
             AnalyticHelper.FireEvent(FIRE_EVENT.EVENT_SONG_CONTINUE, new Dictionary<string, object> { { "Type", "Diamond" } });
             UIController.ui.continueui.SetActive(false);
         }
@@ -74,7 +74,7 @@ public class ContinueUI : MonoBehaviour
         {
             GameController.controller.GameContinue(SONG_PLAY_COST.Diamonds);
             TopBar.instance.UpdateDiamond(-continuePrice, Income_Type.NONE);
-            alreadyUseDiamond = true;;
+            alreadyUseDiamond = true;
             AnalyticHelper.FireEvent(FIRE_EVENT.EVENT_SONG_CONTINUE, new Dictionary<string, object> { { "Type", "Diamond" } });
             UIController.ui.continueui.SetActive(false);
         }
