@@ -147,7 +147,7 @@ public static class GamePlayScene
         return go;
     }
 
-    // The tile (GAPS F.1): Container/Square (+PS, TOP1, TOP2, TOP-FIRE, Perfect, HitShadow) and Container/Text.
+    // The tile: Container/Square (+PS, TOP1, TOP2, TOP-FIRE, Perfect, HitShadow) and Container/Text.
     public static void RegisterPrefabs()
     {
         GameObject tile = Engine.NewPrefab("Platform/PlatformNew");
