@@ -384,7 +384,7 @@ public class SuperpoweredSDK : MonoBehaviour {
 			float volumeEnd = GetVolume();
 			if (Mathf.Approximately(volumeEnd, 0))
 			{
-				volumeEnd = 1;
+				volumeEnd = VOLUME;
 			}
 			float percent = 0;
 			float stepPercent;
